@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BraviLor.Scripts.Views
+{
+    public class ScrollPage : MonoBehaviour
+    {
+        public RectTransform rectTransform;
+    }
+}
