@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BraviLor.Scripts.Constants;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Services;
 using UnityEngine;

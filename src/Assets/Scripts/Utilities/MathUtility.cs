@@ -33,5 +33,10 @@ namespace BraviLor.Scripts.Utilities
                 , -speed * elapsed
             );
         }
+
+        public static float Clamp(this float value, float min, float max)
+        {
+            return Mathf.Clamp(value, min, max);
+        }
     }
 }

@@ -59,7 +59,7 @@ namespace BraviLor.Scripts.Utilities
             return valueBytes.ToString($"N{decimalPoints}") + unit;
         }
         
-        public static string MonospaceNumbers(this string str, float monospaceSize) {
+        public static string MonospaceNumbers(this string str, float monospaceSize = 20f) {
             string openTag = $"<mspace={monospaceSize}>";
             string result = new Regex(@"\d+").Replace(str, match => openTag + match.Value + "</mspace>");
 

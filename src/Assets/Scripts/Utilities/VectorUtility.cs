@@ -19,7 +19,7 @@ namespace BraviLor.Scripts.Utilities {
 			return v;
 		}
 
-		public static Vector2 ClampPosition(this Vector2 position, Vector2 size, Vector2 min, Vector2 max) {
+		public static Vector2 ClampPosition(Vector2 position, Vector2 size, Vector2 min, Vector2 max) {
 			var offset = Vector2.Min(min, size) * -1;
 			var limit = Vector2.Min(max - size, max);
 			return Clamp(position, offset, limit);
@@ -78,7 +78,7 @@ namespace BraviLor.Scripts.Utilities {
 			return v;
 		}
 
-		public static Vector2 Inertia(Vector2 velocity, float timeToStop) {
+		public static Vector2 Inertia(this Vector2 velocity, float timeToStop) {
 			return timeToStop / 2 * velocity;
 		}
 

@@ -147,7 +147,7 @@ namespace BraviLor.Scripts.Views
 
         private void OnCustomSelected(int customId)
         {
-            Plots = Plots.OrderBy(x => x.CustomFields[customId]).ToList();
+            Plots = Plots.OrderBy(x => x.CustomFields.Find(field => field.CustomFieldId == customId)?.FieldValue).ToList();
             LoadPlots();
         }
         
@@ -158,7 +158,7 @@ namespace BraviLor.Scripts.Views
                 case PlotListingPropertyType.None:
                     break;
                 case PlotListingPropertyType.Area:
-                    Plots = Plots.OrderBy(x => x.Location).ToList();
+                    Plots = Plots.OrderBy(x => x.Type.Area).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Description:
@@ -166,7 +166,7 @@ namespace BraviLor.Scripts.Views
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Floor:
-                    Plots = Plots.OrderBy(x => x.Price).ToList();
+                    Plots = Plots.OrderBy(x => x.StoreyCount).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Location:

@@ -24,5 +24,9 @@ namespace BraviLor.Scripts.Utilities
             this.path = path;
             this.Progress = 0;
         }
+
+        public DownloadItem(CachedAsset cachedAsset, string path) : this(cachedAsset, path, 0)
+        {
+        }
     }
 }

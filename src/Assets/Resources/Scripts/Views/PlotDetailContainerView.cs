@@ -11,6 +11,7 @@ using BraviLor.Scripts.ViewModels;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using LeanTouchHelpers = BraviLor.Scripts.Utilities.LeanTouchHelpers;
 
 namespace BraviLor.Scripts.Views
 {

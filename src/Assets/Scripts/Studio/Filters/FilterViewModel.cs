@@ -154,6 +154,7 @@ namespace BraviLor.Scripts.ViewModels
             
             CalculatePriceAndBedroomLimits();
             await FillStatusFiltersArray();
+            FillAllContainers();
         }
 
         public void CalculatePriceAndBedroomLimits()

@@ -1,0 +1,10 @@
+namespace BraviLor.Scripts.Views.Navigation
+{
+    public enum NavigationLevel
+    {
+        Closed,
+        Root,
+        SubMenu,
+        One = Closed
+    }
+}

@@ -1,0 +1,4 @@
+// Named by CircularFloatingNavigation's using directive only; it holds no types.
+namespace BraviLor.Scripts.Managers
+{
+}

@@ -1,0 +1,6 @@
+namespace BraviLor.Scripts.ViewModels
+{
+    public interface IViewModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace BraviLor.Scripts.Models.Property
+{
+    public enum GalleryPresentationMode
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace BraviLor.Scripts.Views
+{
+    public interface IContainerButtonHandler
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace BraviLor.Scripts.Utilities.LeanTouchHelpers {
+    public interface IContainerLeanTouchHandler : ILeanTouchHandler {
+    }
+}
