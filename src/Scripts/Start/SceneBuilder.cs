@@ -127,15 +127,18 @@ namespace BraviLor.Scripts.Start
             var menu = Ui<FloatingListNavigation>("ListNavigation", _holder, new Vector2(464f, 64f), typeof(HorizontalLayoutGroup));
             Place(menu.transform, new Vector2(0f, 0.5f), new Vector2(40f, ScreenSize.y * 0.5f));
             var mainButton = Ui<ListNavigationMainButton>("MainButton", menu.transform, new Vector2(64f, 64f), typeof(Image));
+            mainButton.RectTransform.anchoredPosition = new Vector2(-200f, 0f);
             Set(mainButton, "image", mainButton);
             Set(mainButton, "icon", Ui("Icon", mainButton.transform, new Vector2(40f, 40f), typeof(Image)));
             SetMenuIcons(mainButton);
             menu.properties = ScriptableObject.CreateInstance<ListNavigationProperties>();
             menu.properties.ItemProperties = new ListNavigationProperties.NavigationItemProperties();
-            menu.txtTitle = Label("Title", menu.transform, new Vector2(400f, 40f), new Vector2(232f, 52f));
+            menu.txtTitle = Label("Title", menu.transform, new Vector2(400f, 40f), new Vector2(32f, 52f));
             Set(menu, "prefab", item);
             Set(menu, "mainButton", mainButton);
-            Set(menu, "verticalLayoutGroup", Ui("Items", menu.transform, new Vector2(400f, 0f), typeof(VerticalLayoutGroup)));
+            RectTransform items = Ui("Items", menu.transform, new Vector2(400f, 0f), typeof(VerticalLayoutGroup));
+            items.anchoredPosition = new Vector2(32f, 0f);
+            Set(menu, "verticalLayoutGroup", items);
             return menu.gameObject;
         }
 
@@ -175,7 +178,7 @@ namespace BraviLor.Scripts.Start
         private GameObject ImageContainer()
         {
             var view = Container<ImageContainerView>("ImageContainer", new Vector2(600f, 400f));
-            RectTransform image = Full("Image", view.transform, typeof(RawImage), typeof(AspectRatioFitter));
+            RectTransform image = Media("Image", view.transform, typeof(RawImage), AspectRatioFitter.AspectMode.FitInParent);
             Set(view, "imageGameObject", image);
             Set(view, "rawImage", image);
             Set(view, "aspectRatioFitter", image);
@@ -198,7 +201,7 @@ namespace BraviLor.Scripts.Start
             Set(view, "enhancedScroller", Scroller(content, new Vector2(837f, 558f)));
 
             var thumbnail = Ui<GalleryThumbnailView>("GalleryThumbnail", _holder, new Vector2(270f, 270f), typeof(Image));
-            RectTransform image = Full("Image", thumbnail.transform, typeof(RawImage), typeof(AspectRatioFitter));
+            RectTransform image = Media("Image", thumbnail.transform, typeof(RawImage), AspectRatioFitter.AspectMode.FitInParent);
             Set(thumbnail, "rawImage", image);
             Set(thumbnail, "aspectRatioFitter", image);
             Set(thumbnail, "title", Label("Title", thumbnail.transform, new Vector2(270f, 40f), new Vector2(0f, -115f)));
@@ -213,7 +216,7 @@ namespace BraviLor.Scripts.Start
             var view = Container<AvailabilityContainerView>("AvailabilityContainer", new Vector2(900f, 600f));
             RectTransform content = Place(Ui("Content", view.transform, new Vector2(900f, 600f)), Vector2.zero, Vector2.zero);
             var header = Ui<AvailabilityHeaderView>("Header", content, new Vector2(900f, 40f), typeof(HorizontalLayoutGroup));
-            header.transform.localPosition = new Vector3(0f, 280f);
+            ((RectTransform)header.transform).anchoredPosition = new Vector2(0f, 280f);
             Set(header, "prefab", Label("HeaderColumn", _holder, new Vector2(150f, 40f), Vector2.zero, typeof(LayoutElement), typeof(Button)));
 
             var item = Ui<AvailabilityItemView>("AvailabilityItem", _holder, new Vector2(900f, 30f), typeof(HorizontalLayoutGroup));
@@ -240,7 +243,7 @@ namespace BraviLor.Scripts.Start
             }
 
             RectTransform leftPanel = Ui("LeftPanel", content, new Vector2(400f, 340f), typeof(CanvasGroup));
-            leftPanel.localPosition = new Vector3(-300f, -130f);
+            leftPanel.anchoredPosition = new Vector2(-300f, -130f);
             var dimensions = Full("Dimensions", leftPanel, typeof(ScrollRect)).GetComponent<ScrollRect>();
             dimensions.content = Ui("Rows", dimensions.transform, new Vector2(400f, 0f), typeof(VerticalLayoutGroup));
             dimensions.viewport = (RectTransform)dimensions.transform;
@@ -274,7 +277,7 @@ namespace BraviLor.Scripts.Start
             PlotDetailVideo videoPage, PlotDetailGalleryKnob knob)
         {
             RectTransform root = Ui(name, parent, new Vector2(600f, 600f), typeof(CanvasGroup), typeof(PlotDetailGallery));
-            root.localPosition = new Vector3(200f, 0f);
+            root.anchoredPosition = new Vector2(200f, 0f);
             // The pages are instantiated under the scroll rect itself, so it is its own content.
             var scrollRect = Full("Pages", root, typeof(HorizontalLayoutGroup), typeof(PlotDetailGalleryScrollRect))
                 .GetComponent<PlotDetailGalleryScrollRect>();
@@ -285,7 +288,9 @@ namespace BraviLor.Scripts.Start
             Set(scrollRect, "imagePagePrefab", imagePage);
             Set(scrollRect, "videoPagePrefab", videoPage);
             Set(scrollRect, "knobPrefab", knob);
-            Set(scrollRect, "knobContainer", Ui("Knobs", root, new Vector2(600f, 20f), typeof(HorizontalLayoutGroup)));
+            RectTransform knobs = Ui("Knobs", root, new Vector2(600f, 20f), typeof(HorizontalLayoutGroup));
+            knobs.anchoredPosition = new Vector2(0f, -280f);
+            Set(scrollRect, "knobContainer", knobs);
             var gallery = root.GetComponent<PlotDetailGallery>();
             Set(gallery, "scrollRect", scrollRect);
             Set(gallery, "canvasGroup", root);
@@ -295,8 +300,8 @@ namespace BraviLor.Scripts.Start
         private PlotDetailImage ImagePage()
         {
             var page = Ui<PlotDetailImage>("ImagePage", _holder, new Vector2(600f, 600f), typeof(Image));
-            RectTransform blur = Full("Blur", page.transform, typeof(RawImage), typeof(AspectRatioFitter));
-            RectTransform image = Full("Image", page.transform, typeof(RawImage), typeof(AspectRatioFitter));
+            RectTransform blur = Media("Blur", page.transform, typeof(RawImage), AspectRatioFitter.AspectMode.EnvelopeParent);
+            RectTransform image = Media("Image", page.transform, typeof(RawImage), AspectRatioFitter.AspectMode.FitInParent);
             page.rectTransform = (RectTransform)page.transform;
             Set(page, "imageRectTransform", image);
             Set(page, "image", image);
@@ -310,8 +315,8 @@ namespace BraviLor.Scripts.Start
         private PlotDetailVideo VideoPage()
         {
             var page = Ui<PlotDetailVideo>("VideoPage", _holder, new Vector2(600f, 600f), typeof(Image));
-            RectTransform blur = Full("Blur", page.transform, typeof(RawImage), typeof(AspectRatioFitter));
-            RectTransform video = Full("Video", page.transform, typeof(MediaPlayer), typeof(AspectRatioFitter));
+            RectTransform blur = Media("Blur", page.transform, typeof(RawImage), AspectRatioFitter.AspectMode.EnvelopeParent);
+            RectTransform video = Media("Video", page.transform, typeof(MediaPlayer), AspectRatioFitter.AspectMode.FitInParent);
             page.rectTransform = (RectTransform)page.transform;
             Set(page, "mediaPlayer", video);
             Set(page, "videoRectTransform", video);
@@ -383,18 +388,18 @@ namespace BraviLor.Scripts.Start
         private EnhancedScroller Scroller(Transform parent, Vector2 size)
         {
             var scroller = Ui<EnhancedScroller>("Scroller", parent, size, typeof(ScrollRect));
-            scroller.transform.localPosition = new Vector3(0f, -30f);
+            ((RectTransform)scroller.transform).anchoredPosition = new Vector2(0f, -30f);
             scroller.ScrollRect.horizontal = false;
             return scroller;
         }
 
-        // A text with the placeholder font, at a position from its parent's centre.
+        // A text with the placeholder font, placed from its parent's centre.
         private TextMeshProUGUI Label(string name, Transform parent, Vector2 size, Vector2 position = default,
             params Type[] others)
         {
             var text = Ui<TextMeshProUGUI>(name, parent, size, others);
             text.font = _font;
-            text.transform.localPosition = position;
+            text.rectTransform.anchoredPosition = position;
             return text;
         }
 
@@ -409,6 +414,14 @@ namespace BraviLor.Scripts.Start
             rect.sizeDelta = size;
             foreach (Type type in components)
                 rect.gameObject.AddComponent(type);
+            return rect;
+        }
+
+        // Media sized by its aspect ratio: fitted in its parent, or enveloping it (a blurred backdrop).
+        private static RectTransform Media(string name, Transform parent, Type media, AspectRatioFitter.AspectMode mode)
+        {
+            RectTransform rect = Full(name, parent, media, typeof(AspectRatioFitter));
+            rect.GetComponent<AspectRatioFitter>().aspectMode = mode;
             return rect;
         }
 

@@ -61,7 +61,7 @@ namespace DG.Tweening
 
         internal void Update(float deltaTime)
         {
-            if (_target is UnityEngine.Object unityTarget && unityTarget == null)
+            if (_target is UnityEngine.Object unityTarget && (unityTarget == null || unityTarget is Component c && c.gameObject == null))
             {
                 Debug.LogWarning("DOTween: the target of a tween was destroyed; the tween is killed.");
                 Stop();

@@ -73,7 +73,9 @@ namespace EnhancedUI.EnhancedScroller
             }
         }
 
-        private void Update()
+        // After the frame's UniTask waits, which in Unity run before Update: a view's DelayFrame(1)
+        // (AvailabilityContainerView's column sizes) is done before the first reload asks it for cells.
+        private void LateUpdate()
         {
             if (_reloadData)
                 ReloadData();

@@ -41,7 +41,8 @@ namespace UnityEngine
         public static string persistentDataPath
         {
             get => _persistentDataPath ??= Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BraviLor", "Program");
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                    Environment.SpecialFolderOption.Create), "BraviLor", "Program");
             set => _persistentDataPath = value;
         }
 

@@ -133,7 +133,7 @@ namespace UnityEngine
 
             private static bool IsSerialized(FieldInfo field, bool engineType)
             {
-                if (field.IsNotSerialized || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
+                if (field.IsDefined(typeof(NonSerializedAttribute)) || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
                     return false;
                 if (engineType)
                     return true;
@@ -152,7 +152,7 @@ namespace UnityEngine
                     return IsSerializableType(type.GetGenericArguments()[0]);
                 if (type.Namespace != null && type.Namespace.StartsWith("UnityEngine") && type.IsValueType)
                     return true;
-                return type.IsSerializable && !type.IsInterface && !type.IsAbstract && !type.IsGenericType;
+                return type.IsDefined(typeof(SerializableAttribute)) && !type.IsInterface && !type.IsAbstract && !type.IsGenericType;
             }
 
             private static object CopyValue(object value, Dictionary<object, object> map)
@@ -180,7 +180,7 @@ namespace UnityEngine
                 Type type = value.GetType();
                 if (type.IsPrimitive || type.IsEnum || type.IsValueType)
                     return value;
-                if (!type.IsSerializable || type.GetConstructor(Type.EmptyTypes) == null)
+                if (!type.IsDefined(typeof(SerializableAttribute)) || type.GetConstructor(Type.EmptyTypes) == null)
                     return value;
                 object clone = Activator.CreateInstance(type);
                 CopyFields(value, clone, map);
