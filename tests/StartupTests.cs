@@ -1,6 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using BraviLor.Scripts.Core;
 using BraviLor.Scripts.Models;
+using Newtonsoft.Json.Linq;
+using TMPro;
 using Xunit;
 
 namespace BraviLor.Scripts.Tests
@@ -10,13 +17,139 @@ namespace BraviLor.Scripts.Tests
         [Fact]
         public void StartupCachesEveryAssetAndOpensTheWall()
         {
+            var screen = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(screen));
+            using var app = new TestApp();
+            try
+            {
+                app.RunToWall();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            AssertAssetsCached(app, 46);
+            string shown = screen.ToString();
+            int[] steps = new[]
+                {
+                    "Startup Information", "Development Settings", "Theme", "Menu Data", "Plots", "Root Plot Containers",
+                    "Galleries", "Plot Listing Settings", "Local Area", "3D Site Plan", "GDPR Info"
+                }.Select(step => "StatusMessage: Getting " + step)
+                .Append("StatusMessage: Downloading Assets").Append("<mspace=20>100</mspace>.<mspace=20>0</mspace> %")
+                .Select(step => shown.IndexOf(step, StringComparison.Ordinal)).ToArray();
+            Assert.DoesNotContain(-1, steps);
+            Assert.Equal(steps.Order(), steps);
+            Assert.Contains("[text] StatusDescription: Downloaded ", shown);
+            Assert.Equal(new[] { "Explore", "Local area" }, MenuTexts(app));
+        }
+
+        [Theory]
+        [InlineData(false, "401")]
+        [InlineData(true, "refused")]
+        public void StartupFailureNamesTheProblemInTheStatus(bool deadApi, string problem)
+        {
+            using var app = new TestApp(deadApi ? null : dir => Replace(dir, "REGISTRATION_KEY_PLACEHOLDER", "WRONG_KEY"));
+            if (deadApi)
+                app.StopServer();
+            Assert.True(TestApp.Run(() => Status(app).Contains("problem")), Status(app));
+            Assert.Contains("Startup Information", Status(app));
+            Assert.Contains(problem, Status(app));
+            TestApp.Frames(30);
+            Assert.Null(app.Wall);
+        }
+
+        [Fact]
+        public void LockedDevelopmentLeavesItsServiceDataOutOfTheCache()
+        {
+            using var app = new TestApp(dir => Replace(dir, "\"lockStatus\": 0", "\"lockStatus\": 1"));
+            app.RunToWall();
+            string[] files = Directory.GetFiles(Path.Combine(app.CacheFolder, "46", "ServiceCache"))
+                .Select(Path.GetFileName).OrderBy(name => name).ToArray();
+            Assert.Equal(new[] { "plotListingSettings.txt", "startup.txt" }, files);
+        }
+
+        [Fact]
+        public void DevelopmentGroupCachesEachDevelopmentAndOpensTheLast()
+        {
+            string key = AppSettings.DevelopmentRegistrationKey;
+            try
+            {
+                AppSettings.DevelopmentId = 100;
+                AppSettings.DevelopmentRegistrationKey = (string)JObject.Parse(File.ReadAllText(
+                    Path.Combine(TestApp.SampleData, "developments", "100", "development.json")))["registrationKey"];
+                using var app = new TestApp();
+                app.RunToWall();
+                AssertAssetsCached(app, 46);
+                AssertAssetsCached(app, 47);
+                Assert.Equal(47, ServiceLocator.Instance.ApplicationViewModel.ActiveDevelopmentInfo.Id);
+            }
+            finally
+            {
+                AppSettings.DevelopmentId = 46;
+                AppSettings.DevelopmentRegistrationKey = key;
+            }
+        }
+
+        [Fact]
+        public void OfflineStartOpensTheWallFromTheCache()
+        {
             using var app = new TestApp();
             app.RunToWall();
-            string[] assets = Directory.GetFiles(Path.Combine(app.DataFolder, "developments", "46", "assets"))
-                .Select(Path.GetFileName).ToArray();
-            string[] cached = Directory.GetFiles(app.CacheFolder, "*", SearchOption.AllDirectories)
+            app.StopServer();
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Program.dll"));
+            start.ArgumentList.Add(AppSettings.ApiUrl);
+            start.ArgumentList.Add("--offline");
+            start.Environment["PERSISTENT_DATA_PATH"] = app.CacheFolder;
+            var lines = new List<string>();
+            using var child = Process.Start(start)!;
+            try
+            {
+                child.OutputDataReceived += (_, e) =>
+                {
+                    lock (lines)
+                        lines.Add(e.Data);
+                };
+                child.BeginOutputReadLine();
+                bool opened = SpinWait.SpinUntil(() =>
+                {
+                    lock (lines)
+                        return new[] { ": Explore", ": Local area" }
+                            .All(name => lines.Any(line => line?.StartsWith("[text] ") == true && line.EndsWith(name)));
+                }, TimeSpan.FromSeconds(60));
+                lock (lines)
+                {
+                    Assert.True(opened, string.Join("\n", lines));
+                    Assert.Contains(lines, line => line?.Contains("Trying to Load From Local Cache") == true);
+                }
+            }
+            finally
+            {
+                child.Kill(true);
+            }
+        }
+
+        private static void AssertAssetsCached(TestApp app, int development)
+        {
+            string[] cached = Directory.GetFiles(Path.Combine(app.CacheFolder, development.ToString()), "*",
+                SearchOption.AllDirectories).Select(Path.GetFileName).ToArray();
+            string[] assets = Directory.GetFiles(Path.Combine(app.DataFolder, "developments", development.ToString(), "assets"))
                 .Select(Path.GetFileName).ToArray();
             Assert.All(assets, asset => Assert.Contains(asset, cached));
+        }
+
+        private static string[] MenuTexts(TestApp app) =>
+            app.Wall.GetComponentsInChildren<Views.Navigation.List.FloatingListNavigationItem>(true)
+                .Select(item => item.GetComponentInChildren<TMP_Text>(true).text).OrderBy(text => text).ToArray();
+
+        private static string Status(TestApp app) =>
+            app.Scene.CacheCanvas.GetComponentsInChildren<TMP_Text>(true).First(text => text.name == "StatusMessage").text;
+
+        private static void Replace(string developments, string from, string to)
+        {
+            string file = Path.Combine(developments, "46", "development.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
         }
     }
 }

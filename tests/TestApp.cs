@@ -10,6 +10,7 @@ using BraviLor.Scripts.Core;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Start;
 using BraviLor.Scripts.Views;
+using Lean.Touch;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -92,6 +93,10 @@ namespace BraviLor.Scripts.Tests
             Object.DestroyImmediate(Scene.EventSystem.gameObject);
             Frames(2);
             StopServer();
+            // Lean Touch's static events outlive the scene: its subscribers go with it.
+            foreach (FieldInfo handlers in typeof(LeanTouch).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                         .Where(field => typeof(Delegate).IsAssignableFrom(field.FieldType)))
+                handlers.SetValue(null, null);
             AppSettings.DevelopmentId = 46;
             AppSettings.IsLoadingFromCache = false;
             AppSettings.IsDevelopmentLocked = false;

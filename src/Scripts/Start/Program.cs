@@ -8,6 +8,8 @@ using UnityEngine;
 namespace BraviLor.Scripts.Start
 {
     // The start: what the engine and the scene would do. Usage: Program <api url> [--offline]
+    // --offline: the machine has no network. PERSISTENT_DATA_PATH, if set, is the cache folder
+    // (Application.persistentDataPath), e.g. the one an earlier start wrote.
     public static class Program
     {
         public static void Main(string[] args)
@@ -16,6 +18,9 @@ namespace BraviLor.Scripts.Start
             if (apiUrl != null)
                 AppSettings.ApiUrl = apiUrl.EndsWith("/") ? apiUrl : apiUrl + "/";
             Application.NetworkDisabled = args.Contains("--offline");
+            string dataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+            if (!string.IsNullOrEmpty(dataPath))
+                Application.persistentDataPath = dataPath;
 
             EngineLoop.Initialize();
             _ = ServiceLocator.Instance;

@@ -32,7 +32,7 @@ namespace BraviLor.Scripts.Services
         
         private async Task<LocalArea> GetFromLocal(int developmentId)
         {
-            var str = await _fileUtility.LoadTextFromFile(developmentId + $"\\{FileName}");
+            var str = await _fileUtility.LoadTextFromFile(developmentId + $"/{FileName}");
             return Parse(str);
         }
         

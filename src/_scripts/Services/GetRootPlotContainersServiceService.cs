@@ -34,7 +34,7 @@ namespace BraviLor.Scripts.Services
 
         private async Task<List<PlotContainer>> LoadFromLocal(int developmentId)
         {
-            var str = await _fileUtility.LoadTextFromFile(developmentId + $"\\{FileName}");
+            var str = await _fileUtility.LoadTextFromFile(developmentId + $"/{FileName}");
             return Parse(str);
         }
 

@@ -29,9 +29,9 @@ namespace DG.Tweening
         private Action<float> _apply;
         private float _elapsed;
 
-        internal Ease ease = Ease.OutQuad;
-        internal float delay;
-        internal Action onComplete;
+        internal Ease EaseType = Ease.OutQuad;
+        internal float Delay;
+        internal Action CompleteAction;
         internal event Action Finished;
 
         internal Tween(object target, float duration, Func<Action<float>> start)
@@ -54,7 +54,7 @@ namespace DG.Tweening
             {
                 Apply(1f);
                 IsActive = false;
-                onComplete?.Invoke();
+                CompleteAction?.Invoke();
             }
             Stop();
         }
@@ -69,10 +69,10 @@ namespace DG.Tweening
             }
             if (_apply == null)
             {
-                delay -= deltaTime;
-                if (delay > 0f)
+                Delay -= deltaTime;
+                if (Delay > 0f)
                     return;
-                deltaTime = -delay;
+                deltaTime = -Delay;
             }
             _elapsed += deltaTime;
             float progress = _duration <= 0f ? 1f : Math.Min(_elapsed / _duration, 1f);
@@ -80,14 +80,14 @@ namespace DG.Tweening
             if (progress < 1f)
                 return;
             IsActive = false;
-            onComplete?.Invoke();
+            CompleteAction?.Invoke();
             Stop();
         }
 
         private void Apply(float progress)
         {
             _apply ??= _start();
-            _apply(Easing.Evaluate(ease, progress));
+            _apply(Easing.Evaluate(EaseType, progress));
         }
 
         private void Stop()
@@ -218,19 +218,19 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T tween, Ease ease) where T : Tween
         {
-            tween.ease = ease;
+            tween.EaseType = ease;
             return tween;
         }
 
         public static T SetDelay<T>(this T tween, float delay) where T : Tween
         {
-            tween.delay = delay;
+            tween.Delay = delay;
             return tween;
         }
 
         public static T OnComplete<T>(this T tween, Action action) where T : Tween
         {
-            tween.onComplete = action;
+            tween.CompleteAction = action;
             return tween;
         }
     }

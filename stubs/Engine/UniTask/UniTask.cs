@@ -29,20 +29,20 @@ namespace Cysharp.Threading.Tasks
 
         public void Forget()
         {
-            _task?.ContinueWith(t => FrameWaits.Report(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
+            _task?.ContinueWith(t => LoopWaits.Report(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false,
             PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
             float end = Time.time + (float)delayTimeSpan.TotalSeconds;
-            return FrameWaits.Add(() => Time.time >= end, cancellationToken);
+            return LoopWaits.Add(() => Time.time >= end, cancellationToken);
         }
 
         public static UniTask DelayFrame(int delayFrameCount)
         {
             int end = Time.frameCount + Math.Max(delayFrameCount, 1);
-            return FrameWaits.Add(() => Time.frameCount >= end, default);
+            return LoopWaits.Add(() => Time.frameCount >= end, default);
         }
 
         public static UniTask Yield() => DelayFrame(1);
@@ -126,7 +126,7 @@ namespace Cysharp.Threading.Tasks
         public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine => _inner.Start(ref stateMachine);
         public void SetStateMachine(IAsyncStateMachine stateMachine) => _inner.SetStateMachine(stateMachine);
         public void SetResult() => _inner.SetResult();
-        public void SetException(Exception exception) => FrameWaits.Report(exception);
+        public void SetException(Exception exception) => LoopWaits.Report(exception);
 
         public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
             where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine =>
@@ -138,11 +138,11 @@ namespace Cysharp.Threading.Tasks
     }
 
     // The pending waits, checked once a frame after Update; a due wait completes on the main thread.
-    internal static class FrameWaits
+    internal static class LoopWaits
     {
         private static readonly List<(Func<bool> due, TaskCompletionSource source)> Waits = new();
 
-        static FrameWaits() => EngineLoop.FrameWaits += Tick;
+        static LoopWaits() => EngineLoop.FrameWaits += Tick;
 
         public static UniTask Add(Func<bool> due, CancellationToken cancellationToken)
         {

@@ -145,6 +145,7 @@ namespace UnityEngine
                 component.DestroyNow();
             _transform.SetParent(null, false);
             base.DestroyNow();
+            _transform.DestroyNow();
         }
     }
 }

@@ -88,6 +88,11 @@ namespace BraviLor.Scripts.Services
 
         public async UniTask<List<DownloadItem>> GetAssetSizes(List<DownloadItem> downloadItems, CancellationToken cancellationToken)
         {
+            if (downloadItems.Count == 0)
+            {
+                return downloadItems;
+            }
+
             var downloadItemNames = JsonConvert.SerializeObject(downloadItems.Select(asset => asset.FileName).ToList());
             var content = new StringContent(downloadItemNames, Encoding.UTF8, "application/json");
 

@@ -30,6 +30,7 @@ namespace BraviLor.Scripts.Models.ApiModel
             item.Name = model.Name;
             item.Type = (NavigationItemType)Enum.Parse(typeof(NavigationItemType), model.Type.ToString());
             item.MappedItemId = model.MappedItemId ?? 0;
+            item.Order = model.Order;
             item.IsHomeView = model.IsTabletHomeView;
             item.SubNodes = new List<NavigationItem>();
 
