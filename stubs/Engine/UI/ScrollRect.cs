@@ -43,27 +43,6 @@ namespace UnityEngine.UI
 
         public RectTransform viewRect => viewport != null ? viewport : (RectTransform)transform;
 
-        public Vector2 normalizedPosition
-        {
-            get
-            {
-                m_ContentBounds = ContentBounds();
-                Rect view = viewRect.rect;
-                return new Vector2(Normalized(m_ContentBounds.min.x, m_ContentBounds.size.x, view.xMin, view.width),
-                    Normalized(m_ContentBounds.min.y, m_ContentBounds.size.y, view.yMin, view.height));
-            }
-            set
-            {
-                m_ContentBounds = ContentBounds();
-                Rect view = viewRect.rect;
-                Vector3 min = m_ContentBounds.min;
-                Vector3 size = m_ContentBounds.size;
-                var shift = new Vector2(view.xMin - value.x * (size.x - view.width) - min.x,
-                    view.yMin - value.y * (size.y - view.height) - min.y);
-                Move(content.anchoredPosition + shift);
-            }
-        }
-
         protected override void OnEnable()
         {
             if (!PendingRebuilds.Contains(this))
@@ -162,9 +141,6 @@ namespace UnityEngine.UI
                 return viewMin - min;
             return max < viewMax ? viewMax - max : 0f;
         }
-
-        private static float Normalized(float min, float size, float viewMin, float viewSize) =>
-            size <= viewSize ? (min < viewMin ? 1f : 0f) : (viewMin - min) / (size - viewSize);
 
         private static void RebuildPending()
         {

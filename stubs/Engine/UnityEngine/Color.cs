@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Color and Color32, ColorUtility and Mathf.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -70,18 +69,6 @@ namespace UnityEngine
             return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
         }
 
-        public static bool TryParseHtmlString(string html, out Color color)
-        {
-            color = Color.white;
-            string hex = html?.TrimStart('#');
-            if (hex == null || (hex.Length != 6 && hex.Length != 8) ||
-                !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint value))
-                return false;
-            if (hex.Length == 6)
-                value = (value << 8) | 0xFF;
-            color = new Color32((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
-            return true;
-        }
     }
 
     public static class Mathf

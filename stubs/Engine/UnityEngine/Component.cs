@@ -63,8 +63,6 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
 
-        internal bool Awoken => _awoken;
-
         internal void OnActivated()
         {
             if (Destroyed)
@@ -136,8 +134,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        internal bool Has(string message) => Find(GetType(), message) != null;
 
         private static MethodInfo Find(Type type, string message)
         {

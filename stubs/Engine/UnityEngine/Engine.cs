@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime => deltaTime;
         public static float time { get; internal set; }
-        public static float realtimeSinceStartup => time;
         public static int frameCount { get; internal set; }
     }
 
@@ -59,7 +58,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(message);
         public static void LogWarning(object message) => Write($"Warning: {message}");
-        public static void LogError(object message) => Write($"Error: {message}");
         public static void LogException(Exception exception) => Write($"Exception: {exception}");
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
@@ -78,7 +76,6 @@ namespace UnityEngine
         private static readonly System.Random Source = new();
 
         public static float value => (float)Source.NextDouble();
-        public static float Range(float min, float max) => min + (max - min) * value;
     }
 
     public static class JsonUtility

@@ -70,18 +70,6 @@ namespace UnityEngine
             DestroyPending();
         }
 
-        /// <summary>Runs frames with a fixed step until the condition holds; false if it never did.</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 3000, float step = 1f / 30f)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition())
-                    return true;
-                RunFrame(step);
-            }
-            return condition();
-        }
-
         /// <summary>Runs frames in real time until the token is cancelled, then sends OnApplicationQuit.</summary>
         public static void Run(CancellationToken cancellationToken, int framesPerSecond = 60)
         {

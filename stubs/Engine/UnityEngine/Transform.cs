@@ -23,19 +23,12 @@ namespace UnityEngine
         }
 
         public int childCount => Children.Count;
-        public Transform GetChild(int index) => Children[index];
         public IEnumerator GetEnumerator() => Children.ToArray().GetEnumerator();
 
         public virtual Vector3 localPosition
         {
             get => _localPosition;
             set => _localPosition = value;
-        }
-
-        public Quaternion localRotation
-        {
-            get => _localRotation;
-            set => _localRotation = value;
         }
 
         public Vector3 localScale
