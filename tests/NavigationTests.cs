@@ -86,7 +86,7 @@ namespace BraviLor.Scripts.Tests
             var controller = clone.AddComponent<MenuController>();
             controller.floatingListNavigation = clone.GetComponent<FloatingListNavigation>();
             var red = new Color(1f, 0f, 0f);
-            var theme = new MenuTheme { Primary = red, Secondary = Color.black, Text = Color.green };
+            var theme = new MenuTheme { Primary = red, Secondary = Color.clear, Text = Color.green };
             var root = new NavigationItem
             {
                 Type = NavigationItemType.Folder,
