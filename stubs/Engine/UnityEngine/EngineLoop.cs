@@ -16,6 +16,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> Behaviours = new();
         private static readonly List<Object> PendingDestroys = new();
         private static MainThreadContext _context;
+        private static double _time;
 
         /// <summary>UniTask's frame waits and delays, run after Update.</summary>
         public static event Action FrameWaits;
@@ -50,7 +51,9 @@ namespace UnityEngine
                 Initialize();
             SynchronizationContext.SetSynchronizationContext(_context);
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
+            // Summed in double: a float sum of many frames loses whole frames.
+            _time += deltaTime;
+            Time.time = (float)_time;
             Time.frameCount++;
 
             MonoBehaviour[] live = Snapshot();
