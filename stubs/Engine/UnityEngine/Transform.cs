@@ -126,53 +126,28 @@ namespace UnityEngine
             Vertical
         }
 
-        private Vector2 _anchorMin = new(0.5f, 0.5f);
-        private Vector2 _anchorMax = new(0.5f, 0.5f);
-        private Vector2 _anchoredPosition;
-        private Vector2 _sizeDelta = new(100f, 100f);
-        private Vector2 _pivot = new(0.5f, 0.5f);
         private float _z;
 
-        public Vector2 anchorMin
-        {
-            get => _anchorMin;
-            set => _anchorMin = value;
-        }
+        public Vector2 anchorMin { get; set; } = new(0.5f, 0.5f);
 
-        public Vector2 anchorMax
-        {
-            get => _anchorMax;
-            set => _anchorMax = value;
-        }
+        public Vector2 anchorMax { get; set; } = new(0.5f, 0.5f);
 
-        public Vector2 anchoredPosition
-        {
-            get => _anchoredPosition;
-            set => _anchoredPosition = value;
-        }
+        public Vector2 anchoredPosition { get; set; }
 
-        public Vector2 sizeDelta
-        {
-            get => _sizeDelta;
-            set => _sizeDelta = value;
-        }
+        public Vector2 sizeDelta { get; set; } = new(100f, 100f);
 
         public Vector2 offsetMin
         {
-            get => _anchoredPosition - _sizeDelta * _pivot;
+            get => anchoredPosition - sizeDelta * pivot;
             set
             {
                 Vector2 offset = value - offsetMin;
-                _sizeDelta -= offset;
-                _anchoredPosition += offset * (Vector2.one - _pivot);
+                sizeDelta -= offset;
+                anchoredPosition += offset * (Vector2.one - pivot);
             }
         }
 
-        public Vector2 pivot
-        {
-            get => _pivot;
-            set => _pivot = value;
-        }
+        public Vector2 pivot { get; set; } = new(0.5f, 0.5f);
 
         private Rect ParentRect => parent is RectTransform rectParent ? rectParent.rect : new Rect(0f, 0f, 0f, 0f);
 
@@ -181,9 +156,9 @@ namespace UnityEngine
             get
             {
                 Rect parentRect = ParentRect;
-                var size = new Vector2(_sizeDelta.x + (_anchorMax.x - _anchorMin.x) * parentRect.width,
-                    _sizeDelta.y + (_anchorMax.y - _anchorMin.y) * parentRect.height);
-                return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
+                var size = new Vector2(sizeDelta.x + (anchorMax.x - anchorMin.x) * parentRect.width,
+                    sizeDelta.y + (anchorMax.y - anchorMin.y) * parentRect.height);
+                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
         }
 
@@ -192,8 +167,8 @@ namespace UnityEngine
             get
             {
                 Rect parentRect = ParentRect;
-                return new Vector2(parentRect.x + parentRect.width * Mathf.Lerp(_anchorMin.x, _anchorMax.x, _pivot.x),
-                    parentRect.y + parentRect.height * Mathf.Lerp(_anchorMin.y, _anchorMax.y, _pivot.y));
+                return new Vector2(parentRect.x + parentRect.width * Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x),
+                    parentRect.y + parentRect.height * Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y));
             }
         }
 
@@ -202,12 +177,12 @@ namespace UnityEngine
             get
             {
                 Vector2 reference = AnchorReference;
-                return new Vector3(reference.x + _anchoredPosition.x, reference.y + _anchoredPosition.y, _z);
+                return new Vector3(reference.x + anchoredPosition.x, reference.y + anchoredPosition.y, _z);
             }
             set
             {
                 Vector2 reference = AnchorReference;
-                _anchoredPosition = new Vector2(value.x - reference.x, value.y - reference.y);
+                anchoredPosition = new Vector2(value.x - reference.x, value.y - reference.y);
                 _z = value.z;
             }
         }
@@ -216,9 +191,9 @@ namespace UnityEngine
         {
             Rect parentRect = ParentRect;
             if (axis == Axis.Horizontal)
-                _sizeDelta.x = size - (_anchorMax.x - _anchorMin.x) * parentRect.width;
+                sizeDelta = new Vector2(size - (anchorMax.x - anchorMin.x) * parentRect.width, sizeDelta.y);
             else
-                _sizeDelta.y = size - (_anchorMax.y - _anchorMin.y) * parentRect.height;
+                sizeDelta = new Vector2(sizeDelta.x, size - (anchorMax.y - anchorMin.y) * parentRect.height);
         }
 
         public void GetWorldCorners(Vector3[] corners)
