@@ -35,13 +35,13 @@ namespace BraviLor.Scripts.Tests
         {
             using TestApp app = Start();
             ContainerView below = Open(app, "Street view");
-            ContainerView video = Open(app, "Flythrough");
+            Open(app, "Flythrough");
             ContainerView top = Open(app, "Street view");
-            video.Position = Vector2.zero;
+            below.Position = Vector2.zero;
             Vector2 belowStart = below.Position, topStart = top.Position;
             LeanTouch.SetFinger(0, new Vector2(50f, 50f));
             TestApp.Frames(1);
-            Assert.Equal(video.transform.parent.childCount - 1, video.transform.GetSiblingIndex());
+            Assert.Equal(below.transform.parent.childCount - 1, below.transform.GetSiblingIndex());
             LeanTouch.ReleaseFinger(0);
             TestApp.Frames(1);
             Gesture(Centre(top), Centre(top) + new Vector2(200f, 0f));
@@ -131,7 +131,7 @@ namespace BraviLor.Scripts.Tests
             Open(app, "Flythrough");
             var availability = (AvailabilityContainerView)Open(app, "Availability");
             Assert.True(TestApp.Run(() => availability.GetComponentInChildren<AvailabilityItemView>() != null));
-            availability.GetComponentInChildren<AvailabilityItemView>().OnPointerClick(new PointerEventData(EventSystem.current));
+            TestApp.Tap(availability.GetComponentInChildren<AvailabilityItemView>());
             Assert.True(TestApp.Run(() => app.Wall.GetComponentInChildren<PlotDetailContainerView>() != null));
             Assert.NotNull(ServiceLocator.Instance.ApplicationViewModel.PlotsUpdated);
             app.Wall.ClearContainers();

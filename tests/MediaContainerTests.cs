@@ -24,23 +24,24 @@ namespace BraviLor.Scripts.Tests
             using var app = new TestApp(dir =>
             {
                 File.WriteAllBytes(Path.Combine(dir, "46", "assets", "street.jpg"), Jpeg(500, 450));
-                File.WriteAllBytes(Path.Combine(dir, "46", "assets", "gallery-4.jpg"), Jpeg(1000, 2000));
+                File.WriteAllBytes(Path.Combine(dir, "46", "assets", "gallery-6.png"), Jpeg(1000, 2000));
             });
             var wall = app.RunToWall();
             AssertImage(app, Open<ImageContainerView>(wall, () => MenuItem(wall, "Street view")), "street.jpg", 500, 450, new Vector2(500, 450));
 
             var gallery = Open<GalleryContainerView>(wall, () => MenuItem(wall, "Gallery"));
             Assert.True(TestApp.Run(() => gallery.GetComponentInChildren<GalleryPage>() != null));
-            var thumbnail = gallery.GetComponentsInChildren<GalleryThumbnailView>().Single(t => t.Asset.CachedUrl.EndsWith("gallery-4.jpg"));
-            AssertImage(app, Open<ImageContainerView>(wall, () => thumbnail.OnPointerClick(Pointer())), "gallery-4.jpg", 1000, 2000, new Vector2(300, 600));
+            var thumbnail = gallery.GetComponentsInChildren<GalleryThumbnailView>().Single(t => t.Asset.CachedUrl.EndsWith("gallery-6.png"));
+            AssertImage(app, Open<ImageContainerView>(wall, () => TestApp.Tap(thumbnail)), "gallery-6.png", 1000, 2000, new Vector2(300, 600));
 
             var list = Open<AvailabilityContainerView>(wall, () => MenuItem(wall, "Availability"));
             AvailabilityItemView row = null;
             Assert.True(TestApp.Run(() => (row = list.GetComponentsInChildren<AvailabilityItemView>()
                 .FirstOrDefault(r => r.GetComponentsInChildren<TMP_Text>().Any(t => t.text.Contains("425")))) != null));
-            var detail = Open<PlotDetailContainerView>(wall, () => row.OnPointerClick(Pointer()));
+            var detail = Open<PlotDetailContainerView>(wall, () => TestApp.Tap(row));
+            Assert.True(TestApp.Run(() => detail.Opacity == 1f && detail.PivotPoint == Vector2.zero));
             var page = detail.GetComponentInChildren<PlotDetailImage>();
-            AssertImage(app, Open<ImageContainerView>(wall, () => page.OnPointerClick(Pointer())), "ashford.png", 160, 100, new Vector2(640, 400));
+            AssertImage(app, Open<ImageContainerView>(wall, () => TestApp.Tap(page)), "ashford.png", 160, 100, new Vector2(640, 400));
         }
 
         [Fact]
@@ -106,7 +107,7 @@ namespace BraviLor.Scripts.Tests
 
             Press(Button(view, ContainerToolbar.ButtonType.Fullscreen));
             Assert.True(view.IsFullscreen);
-            var video = Open<VideoContainerView>(wall, () => thumbnails[7].OnPointerClick(Pointer()));
+            var video = Open<VideoContainerView>(wall, () => TestApp.Tap(thumbnails[7]));
             AssertCached(app, ((VideoContainerViewModel)video.ViewModel).VideoUrl, "flythrough.mp4");
             Assert.True(TestApp.Run(() => video.Size == new Vector2(711, 400) && !view.IsFullscreen));
         }

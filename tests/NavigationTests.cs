@@ -68,6 +68,7 @@ namespace BraviLor.Scripts.Tests
             Assert.Equal(NavigationLevel.Root, menu.NavigationLevel);
             Tap(centre + new Vector2(0f, 160f));
             Assert.Equal("Explore", menu.CurrentNavigationItem.Name);
+            Assert.Empty(wall.GetComponentsInChildren<ContainerView>());
             Assert.Equal(5, Slices(menu).Length);
             Assert.Equal(5, menu.lineParent.GetComponentsInChildren<Line>().Length);
 

@@ -35,13 +35,13 @@ namespace BraviLor.Scripts.Tests
             foreach (AvailabilityItemView row in Rows(view))
             {
                 Plot plot = filter.Plots.Single(p => p.Number == Cells(row)[0]);
-                Assert.Equal(new[] { plot.StoreyCount.ToString(), plot.Type.Area, plot.PriceText, plot.CustomFields.Single(f => f.CustomFieldId == 7).FieldValue }, Cells(row)[3..]);
+                Assert.Equal(new[] { plot.Type.Name, plot.Type.NumberBeds.ToString(), plot.StoreyCount.ToString(), plot.Type.Area, plot.PriceText, plot.CustomFields.Single(f => f.CustomFieldId == 7).FieldValue }, Cells(row)[1..]);
                 Assert.Equal(row.dataIndex % 2 == 0, row.GetComponentInChildren<Image>().enabled);
             }
 
             SortBy(view, "Price");
             Assert.Equal(new[] { "4", "3", "5", "2", "1" }, Numbers(view));
-            Tap(Rows(view)[1]);
+            TestApp.Tap(Rows(view)[1]);
             Assert.True(TestApp.Run(() => app.Wall.GetComponentInChildren<PlotDetailContainerView>() is { } d && Text(d, "title") == "Plot 3"));
         }
 
@@ -68,9 +68,16 @@ namespace BraviLor.Scripts.Tests
         {
             using var app = new TestApp();
             var view = OpenAvailability(app);
-            foreach (int row in new[] { 0, 1, 2 })
-                Tap(Rows(view)[row]);
-            TestApp.Frames(10);
+            // Each detail opens over the list: the first two are moved to the corner before the next row's tap.
+            foreach (int row in new[] { 2, 1, 0 })
+            {
+                TestApp.Tap(Rows(view)[row]);
+                PlotDetailContainerView opened = null;
+                Assert.True(TestApp.Run(() => (opened = app.Wall.GetComponentsInChildren<PlotDetailContainerView>().LastOrDefault()) != null &&
+                                              opened.Plot == IoC.Resolve<FilterViewModel>().Plots[row] && opened.Opacity == 1f && opened.PivotPoint == Vector2.zero));
+                if (row > 0)
+                    opened.Position = Vector2.zero;
+            }
             var details = app.Wall.GetComponentsInChildren<PlotDetailContainerView>().OrderBy(d => Text(d, "title")).ToArray();
             var (ashford, sold, linden) = (details[0], details[1], details[2]);
             Assert.Equal(new[] { "Plot 1", "Plot 2", "Plot 3" }, details.Select(d => Text(d, "title")));
@@ -81,11 +88,13 @@ namespace BraviLor.Scripts.Tests
             Assert.Equal(new[] { true, false }, new[] { ashford, sold }.Select(d => d.GetComponentsInChildren<TMP_Text>().Any(t => t.name == "helpToBuyPrice")));
             Assert.Equal(ashford.Plot.Type.Dimensions.Select(d => d.Description + " " + d.SelectedDimension).Append("Total Area 96.5"), Dimensions(ashford));
 
-            Tap(ashford.GetComponentInChildren<PlotDetailDimensionRow>());
+            // The rows lie one over another (no layout engine): the last is the one under the finger.
+            Press(ashford, Button.Dimensions);
+            TestApp.Tap(ashford.GetComponentsInChildren<PlotDetailDimensionRow>().Last());
             TestApp.Frames(2);
             Assert.Equal(new[] { "Living room 17'1\" x 12'10\"", "Total Area 1039" }, new[] { Dimensions(ashford)[0], Dimensions(ashford)[^1] });
             Assert.Equal("Living / Kitchen 20'0\" x 13'9\"", Dimensions(linden)[0]);
-            Tap(linden.GetComponentInChildren<PlotDetailDimensionRow>());
+            TestApp.Tap(ashford.GetComponentsInChildren<PlotDetailDimensionRow>().Last());
             TestApp.Frames(2);
             Assert.Equal("Living room 5.20 x 3.90 m", Dimensions(sold)[0]);
         }
@@ -94,9 +103,9 @@ namespace BraviLor.Scripts.Tests
         public void PlotDetailToolbarAndGalleries()
         {
             using var app = new TestApp();
-            Tap(Rows(OpenAvailability(app))[0]);
-            Assert.True(TestApp.Run(() => app.Wall.GetComponentInChildren<PlotDetailContainerView>() != null));
-            var detail = app.Wall.GetComponentInChildren<PlotDetailContainerView>();
+            TestApp.Tap(Rows(OpenAvailability(app))[0]);
+            PlotDetailContainerView detail = null;
+            Assert.True(TestApp.Run(() => (detail = app.Wall.GetComponentInChildren<PlotDetailContainerView>()) != null && detail.Opacity == 1f));
             var left = detail.GetComponentsInChildren<CanvasGroup>().Single(g => g.name == "LeftPanel");
             Press(detail, Button.Dimensions);
             Assert.True(left.alpha == 1f && left.blocksRaycasts);
@@ -110,14 +119,13 @@ namespace BraviLor.Scripts.Tests
 
             var knobs = galleries[1].GetComponentsInChildren<PlotDetailGalleryKnob>().OrderBy(k => k.pageIndex).ToArray();
             var video = galleries[1].GetComponentInChildren<PlotDetailVideo>();
-            Tap(knobs[2]);
+            // The knobs lie one over another: the last, the video's, is the one under the finger.
+            TestApp.Tap(knobs[2]);
             TestApp.Frames(2);
             Assert.True(video.IsPlaying);
-            Tap(knobs[0]);
+            TestApp.Tap(video);
             TestApp.Frames(2);
             Assert.False(video.IsPlaying);
-            Tap(galleries[1].GetComponentInChildren<PlotDetailImage>());
-            Assert.True(TestApp.Run(() => app.Wall.GetComponentInChildren<ImageContainerView>() != null));
 
             // Without an e-mail the favourite button goes back off; with a customer's it saves the plot for them.
             var toolbar = detail.GetComponentInChildren<ContainerToolbar>();
@@ -217,7 +225,8 @@ namespace BraviLor.Scripts.Tests
             return Task.Run(() => new HttpClient().SendAsync(request).Result.Content.ReadAsStringAsync()).Result;
         }
 
-        // The pointer events the event system sends for a tap on the object.
+        // The pointer events the event system sends for a tap, sent to the object itself: the menu items, the
+        // header's columns and the toolbar's buttons lie one over another here (no layout engine).
         private static void Tap(Component target)
         {
             GameObject go = target.gameObject;

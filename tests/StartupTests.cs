@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using BraviLor.Scripts.Core;
 using BraviLor.Scripts.Models;
 using Newtonsoft.Json.Linq;
@@ -66,7 +69,7 @@ namespace BraviLor.Scripts.Tests
             app.RunToWall();
             string[] files = Directory.GetFiles(Path.Combine(app.CacheFolder, "46", "ServiceCache"))
                 .Select(Path.GetFileName).OrderBy(name => name).ToArray();
-            Assert.Equal(new[] { "plotListingSettings.txt", "startup.txt" }, files);
+            Assert.Equal(new[] { "startup.txt" }, files);
         }
 
         [Fact]
@@ -83,6 +86,10 @@ namespace BraviLor.Scripts.Tests
                 AssertAssetsCached(app, 46);
                 AssertAssetsCached(app, 47);
                 Assert.Equal(47, ServiceLocator.Instance.ApplicationViewModel.ActiveDevelopmentInfo.Id);
+                // As a server does, the stand-in reads one key: a header holding the group's and a member's is refused.
+                var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/v1/GetStartupInformation/46");
+                request.Headers.Add("Registration-Key", new[] { AppSettings.DevelopmentRegistrationKey, "REGISTRATION_KEY_PLACEHOLDER" });
+                Assert.Equal(HttpStatusCode.Unauthorized, Task.Run(() => new HttpClient().SendAsync(request)).Result.StatusCode);
             }
             finally
             {

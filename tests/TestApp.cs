@@ -12,6 +12,7 @@ using BraviLor.Scripts.Start;
 using BraviLor.Scripts.Views;
 using Lean.Touch;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -63,6 +64,18 @@ namespace BraviLor.Scripts.Tests
                 EngineLoop.RunFrame(1f / 30f);
             }
             return true;
+        }
+
+        // A finger's tap through the event system at the object's screen centre, where it must be topmost.
+        public static void Tap(Component target)
+        {
+            var corners = new Vector3[4];
+            ((RectTransform)target.transform).GetWorldCorners(corners);
+            Vector2 point = (corners[0] + corners[2]) / 2f;
+            GameObject hit = EventSystem.current.PointerDown(point);
+            EventSystem.current.PointerUp(point);
+            Assert.True(hit != null && target.GetComponentsInChildren<Transform>(true).Contains(hit.transform),
+                $"{hit?.name} is over {target.name}");
         }
 
         public static void Frames(int count)

@@ -67,26 +67,25 @@ namespace ApiServer
             return new[] { development }.Concat(development.DevelopmentIds.Select(Find).Where(d => d != null)).ToList();
         }
 
-        // Every value of the Registration-Key header: a client that added the header twice sends both, joined by a comma.
-        private static HashSet<string> RequestKeys(HttpRequest request)
+        // The key the Registration-Key header carries: a header holding two keys matches no development.
+        private static string RequestKey(HttpRequest request)
         {
-            return request.Headers["Registration-Key"].SelectMany(v => (v ?? "").Split(','))
-                .Select(v => v.Trim()).Where(v => v.Length > 0).ToHashSet();
+            return request.Headers["Registration-Key"].ToString();
         }
 
         // The development's own key, or the key of a group holding it.
         public bool KeyAllows(HttpRequest request, DevelopmentRecord development)
         {
-            var keys = RequestKeys(request);
+            var key = RequestKey(request);
             return All().Where(d => d.Id == development.Id || d.IsGroup && d.DevelopmentIds.Contains(development.Id))
-                .Any(d => !string.IsNullOrEmpty(d.RegistrationKey) && keys.Contains(d.RegistrationKey));
+                .Any(d => !string.IsNullOrEmpty(d.RegistrationKey) && d.RegistrationKey == key);
         }
 
         // The development (or group) whose key the request carries.
         public DevelopmentRecord FindByKey(HttpRequest request)
         {
-            var keys = RequestKeys(request);
-            return All().FirstOrDefault(d => !string.IsNullOrEmpty(d.RegistrationKey) && keys.Contains(d.RegistrationKey));
+            var key = RequestKey(request);
+            return All().FirstOrDefault(d => !string.IsNullOrEmpty(d.RegistrationKey) && d.RegistrationKey == key);
         }
 
         public bool HasFile(DevelopmentRecord development, string fileName)

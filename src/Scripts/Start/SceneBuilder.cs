@@ -179,6 +179,8 @@ namespace BraviLor.Scripts.Start
         {
             var view = Container<ImageContainerView>("ImageContainer", new Vector2(600f, 400f));
             RectTransform image = Media("Image", view.transform, typeof(RawImage), AspectRatioFitter.AspectMode.FitInParent);
+            // Not a raycast target: a touch on the picture finds the window itself (UITouchManager).
+            image.GetComponent<RawImage>().raycastTarget = false;
             Set(view, "imageGameObject", image);
             Set(view, "rawImage", image);
             Set(view, "aspectRatioFitter", image);

@@ -46,7 +46,8 @@ namespace BraviLor.Scripts.Services
             try
             {
                 returnStr = await client.GetStringAsync(url);
-                await _fileUtility.SaveTextToLocalFile(returnStr, developmentId + $"/{FileName}");
+                if (!developmentInfo.LockStatus)
+                    await _fileUtility.SaveTextToLocalFile(returnStr, developmentId + $"/{FileName}");
             }
             catch (System.Exception ex)
             {

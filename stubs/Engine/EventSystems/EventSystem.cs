@@ -3,8 +3,9 @@
 // screen point, topmost first; later in depth-first hierarchy order is on top; nothing under a CanvasGroup
 // that blocks no raycasts), and PointerDown / PointerMove / PointerUp / Click, which send one pointer's
 // events at a screen point as Unity's touch input module would: enter up the hit's parent chain, down to
-// the first handler up the chain, drags once moved past the threshold, up, click when released on the
-// object pressed, exit.
+// the first handler up the chain, drags once moved past the threshold, up to the pressed object, click to
+// the first click handler up the chain from the object hit at press time if the release point's click
+// handler is the same object, exit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,7 @@ namespace UnityEngine.EventSystems
         [NonSerialized] private PointerEventData _pointer;
         [NonSerialized] private GameObject _enter;
         [NonSerialized] private GameObject _drag;
+        [NonSerialized] private GameObject _click;
         [NonSerialized] private bool _dragging;
 
         public static EventSystem current => Systems.Count > 0 ? Systems[0] : null;
@@ -65,7 +67,8 @@ namespace UnityEngine.EventSystems
                 Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(_pointer));
             GameObject pressed = Handler<IPointerDownHandler>(hit);
             Execute<IPointerDownHandler>(pressed, h => h.OnPointerDown(_pointer));
-            _pointer.pointerPress = pressed ?? Handler<IPointerClickHandler>(hit);
+            _click = Handler<IPointerClickHandler>(hit);
+            _pointer.pointerPress = pressed ?? _click;
             _drag = Handler<IDragHandler>(hit);
             _dragging = false;
             return hit;
@@ -91,6 +94,7 @@ namespace UnityEngine.EventSystems
             {
                 Execute<IPointerUpHandler>(pointer.pointerPress, h => h.OnPointerUp(pointer));
                 pointer.pointerPress = null;
+                _click = null;
             }
             Execute<IDragHandler>(_drag, h => h.OnDrag(pointer));
         }
@@ -106,9 +110,10 @@ namespace UnityEngine.EventSystems
             GameObject pressed = pointer.pointerPress;
             GameObject clickHandler = Handler<IPointerClickHandler>(Hit(position));
             Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(pointer));
-            if (pressed != null && pressed == clickHandler)
-                Execute<IPointerClickHandler>(pressed, h => h.OnPointerClick(pointer));
+            if (_click != null && _click == clickHandler)
+                Execute<IPointerClickHandler>(_click, h => h.OnPointerClick(pointer));
             pointer.pointerPress = null;
+            _click = null;
             if (_dragging)
                 Execute<IEndDragHandler>(_drag, h => h.OnEndDrag(pointer));
             _drag = null;

@@ -3,8 +3,6 @@
 // Camera, Sprite and the attributes. Nothing here renders.
 using System;
 using System.IO;
-using System.Linq;
-using System.Net.NetworkInformation;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -46,10 +44,7 @@ namespace UnityEngine
         }
 
         public static NetworkReachability internetReachability =>
-            !NetworkDisabled && NetworkInterface.GetAllNetworkInterfaces().Any(n =>
-                n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                ? NetworkReachability.ReachableViaLocalAreaNetwork
-                : NetworkReachability.NotReachable;
+            NetworkDisabled ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
     public static class Debug

@@ -32,6 +32,7 @@ namespace BraviLor.Scripts.Services
             set
             {
                 _developmentInfo = value;
+                _httpClient.DefaultRequestHeaders.Remove("Registration-Key");
                 _httpClient.DefaultRequestHeaders.Add("Registration-Key", value.RegistrationKey);
             }
         }

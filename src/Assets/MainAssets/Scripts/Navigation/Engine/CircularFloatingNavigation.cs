@@ -174,17 +174,22 @@ public class CircularFloatingNavigation : FloatingNavigationBase
         {
             float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
             angle = (angle + 360) % 360;
+            CircularNavigationItem selected = null;
             for (int i = 0; i < _angleList.Length; i++)
             {
                 float diff = _angleList[i] - angle;
                 if (diff >= 0 && diff <= sectionAngle)
                 {
-                    _activeItems[i].Select(true);
+                    selected = _activeItems[i];
                 }
                 else
                 {
                     _activeItems[i].Select(false);
                 }
+            }
+            if (selected != null)
+            {
+                selected.Select(true);
             }
         }
         else

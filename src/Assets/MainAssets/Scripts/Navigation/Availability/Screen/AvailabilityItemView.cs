@@ -40,6 +40,11 @@ public class AvailabilityItemView : EnhancedScrollerCellView, IPointerClickHandl
         SetColumnText(PlotListingPropertyType.Floor, plot.StoreyCount.ToString());
         SetColumnText(PlotListingPropertyType.Area, plot.Type.Area);
         SetColumnText(PlotListingPropertyType.Location, plot.Location);
+        SetColumnText(PlotListingPropertyType.NumberOfBeds, plot.Type.NumberBeds.ToString());
+        SetColumnText(PlotListingPropertyType.PlotTypeName, plot.Type.Name);
+        SetColumnText(PlotListingPropertyType.Description, plot.Description);
+        SetColumnText(PlotListingPropertyType.Storey, plot.StoreyCount.ToString());
+        SetColumnText(PlotListingPropertyType.BaseStorey, plot.BaseStorey.ToString());
         foreach (PlotField field in plot.CustomFields)
         {
             SetColumnText(field.CustomFieldId, field.FieldValue);
