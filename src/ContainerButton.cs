@@ -160,6 +160,7 @@ namespace BraviLor.Scripts.Views
         private void OnDestroy()
         {
             _backgroundColourChange?.Kill();
+            _iconColourChange?.Kill();
         }
     }
 }

@@ -37,7 +37,10 @@ namespace BraviLor.Scripts.Views
             LayoutRebuilder.ForceRebuildLayoutImmediate(content);
             UpdateBounds();
 
-            _snapPosition = pages[snappedIndex].rectTransform.anchoredPosition;
+            if (pages.Count > 0)
+            {
+                _snapPosition = pages[snappedIndex].rectTransform.anchoredPosition;
+            }
 
             var offset = content.anchoredPosition + CalculateOffset(_snapPosition);
             content.anchoredPosition = offset;
@@ -153,6 +156,11 @@ namespace BraviLor.Scripts.Views
 
         private void DragToPageHorizontally()
         {
+            if (pages.Count == 0)
+            {
+                return;
+            }
+
             var offset = m_ContentStartPosition - content.anchoredPosition;
             var threshold = ViewBounds.extents.x * 0.5f;
 

@@ -58,6 +58,7 @@ namespace BraviLor.Scripts.Tests
             Assert.True(Await(customers.CreateCustomer("ann@example.com", "Ann", "Lee", key)).IsSuccessful);
             var taken = Await(customers.CreateCustomer("ann@example.com", "Ann", "Other", key));
             var noEmail = Await(customers.CreateCustomer(null, "Bob", "Ray", key));
+            Assert.False(Await(customers.CreateCustomer("bob@example.com", "Bob", "Ray", "wrong")).IsSuccessful);
             Assert.False(taken.IsSuccessful);
             Assert.Contains("ann@example.com already exists", taken.ErrorMessage);
             Assert.False(noEmail.IsSuccessful);

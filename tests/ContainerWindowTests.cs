@@ -116,11 +116,15 @@ namespace BraviLor.Scripts.Tests
             ContainerView view = Open(app, "Street view");
             Vector2 size = view.Size;
             Press(view, ContainerToolbar.ButtonType.Close);
+            // The other window goes on to fullscreen while this one closes.
+            Press(keep, ContainerToolbar.ButtonType.Fullscreen);
             TestApp.Frames(1);
             Assert.InRange(view.Opacity, 0.01f, 0.99f);
             Assert.True(view.Size.x < size.x && view.Size.y < size.y);
             Assert.True(TestApp.Run(() => view == null));
             Assert.Equal(new[] { keep }, Listed(app));
+            TestApp.Frames(10);
+            Assert.Equal(VectorUtility.ScreenSize, keep.Size);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Views;
 using BraviLor.Scripts.Views.Navigation;
@@ -71,12 +73,18 @@ namespace BraviLor.Scripts.Tests
             Assert.Empty(wall.GetComponentsInChildren<ContainerView>());
             Assert.Equal(5, Slices(menu).Length);
             Assert.Equal(5, menu.lineParent.GetComponentsInChildren<Line>().Length);
+            Assert.Equal(5, menu.lineParent.childCount);
 
             Tap(centre + new Vector2(160f, 10f));
             Assert.True(TestApp.Run(() => wall.GetComponentInChildren<ImageContainerView>() != null));
             Tap(centre);
             Assert.Equal("Root", menu.CurrentNavigationItem.Name);
             Assert.Equal(2, Slices(menu).Length);
+
+            // The wall and its menu leave Lean Touch when they go.
+            Object.DestroyImmediate(wall.gameObject);
+            Assert.All(typeof(LeanTouch).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                .Where(field => typeof(Delegate).IsAssignableFrom(field.FieldType)), field => Assert.Null(field.GetValue(null)));
         }
 
         [Fact]

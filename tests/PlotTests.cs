@@ -14,6 +14,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 using Button = BraviLor.Scripts.Views.ContainerToolbar.ButtonType;
 
@@ -66,7 +67,8 @@ namespace BraviLor.Scripts.Tests
         [Fact]
         public void PlotDetailShowsThePlotAndARowClickSwitchesUnitsForEveryPlot()
         {
-            using var app = new TestApp();
+            // The Linden and its plots have no pictures: their detail opens with an empty gallery.
+            using var app = new TestApp(dir => Edit(dir, "plots.json", j => { j["plotTypes"][1]["assets"] = new JsonArray(); return j; }));
             var view = OpenAvailability(app);
             // Each detail opens over the list: the first two are moved to the corner before the next row's tap.
             foreach (int row in new[] { 2, 1, 0 })
@@ -83,6 +85,7 @@ namespace BraviLor.Scripts.Tests
             Assert.Equal(new[] { "Plot 1", "Plot 2", "Plot 3" }, details.Select(d => Text(d, "title")));
             Assert.Equal($"Plot 1{S}Three bedroom detached house", Text(ashford, "subtitle"));
             Assert.Equal($"Apartment 3{S}Linden Court{S}First floor{S}Two bedroom apartment", Text(linden, "subtitle"));
+            Assert.Equal(new[] { true, false }, new[] { ashford, linden }.Select(d => d.GetComponentsInChildren<ContainerButton>().Any(b => b.type == Button.FloorPlan)));
             Assert.Equal(new[] { "£425,000", "£85,000 - HELP TO BUY", "Dimensions are approximate." }, new[] { "price", "helpToBuyPrice", "disclaimer" }.Select(t => Text(ashford, t)));
             Assert.Equal("Sold", Text(sold, "price"));
             Assert.Equal(new[] { true, false }, new[] { ashford, sold }.Select(d => d.GetComponentsInChildren<TMP_Text>().Any(t => t.name == "helpToBuyPrice")));
@@ -103,7 +106,14 @@ namespace BraviLor.Scripts.Tests
         public void PlotDetailToolbarAndGalleries()
         {
             using var app = new TestApp();
-            TestApp.Tap(Rows(OpenAvailability(app))[0]);
+            // A detail gone before its pictures load leaves them unset.
+            TestApp.Tap(Rows(OpenAvailability(app))[1]);
+            RawImage[] pictures = app.Wall.GetComponentInChildren<PlotDetailImage>().GetComponentsInChildren<RawImage>();
+            Object.DestroyImmediate(app.Wall.GetComponentInChildren<PlotDetailContainerView>().gameObject);
+            TestApp.Frames(5);
+            Assert.All(pictures, picture => Assert.Null(picture.texture));
+
+            TestApp.Tap(Rows(app.Wall.GetComponentInChildren<AvailabilityContainerView>())[0]);
             PlotDetailContainerView detail = null;
             Assert.True(TestApp.Run(() => (detail = app.Wall.GetComponentInChildren<PlotDetailContainerView>()) != null && detail.Opacity == 1f));
             var left = detail.GetComponentsInChildren<CanvasGroup>().Single(g => g.name == "LeftPanel");
@@ -126,6 +136,8 @@ namespace BraviLor.Scripts.Tests
             TestApp.Tap(video);
             TestApp.Frames(2);
             Assert.False(video.IsPlaying);
+            var missing = video.LoadMedia(new CachedAsset { CachedUrl = Path.Combine(app.CacheFolder, "missing.mp4") });
+            Assert.True(TestApp.Run(() => missing.GetAwaiter().IsCompleted, 5f));
 
             // Without an e-mail the favourite button goes back off; with a customer's it saves the plot for them.
             var toolbar = detail.GetComponentInChildren<ContainerToolbar>();
@@ -170,6 +182,11 @@ namespace BraviLor.Scripts.Tests
             Refilter(filter, () => filter.SelectedPriceMax = 0);
             filter.Reset();
             Assert.True(site.IsInFilterBoundary && site.AllSubPlots.All(p => p.IsInFilterBoundary));
+
+            // Updating goes on: a later change is applied without starting again.
+            filter.SelectedPriceMax = 265;
+            TestApp.Frames(31);
+            Assert.Equal(new[] { "3", "4" }, filter.Plots.Select(p => p.Number));
         }
 
         private static void Refilter(FilterViewModel filter, Action change)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,6 +10,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using BraviLor.Scripts.Core;
 using BraviLor.Scripts.Models;
+using BraviLor.Scripts.Models.LocalArea;
+using BraviLor.Scripts.Services;
+using BraviLor.Scripts.Utilities;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using Xunit;
@@ -45,21 +49,61 @@ namespace BraviLor.Scripts.Tests
             Assert.Equal(steps.Order(), steps);
             Assert.Contains("[text] StatusDescription: Downloaded ", shown);
             Assert.Equal(new[] { "Explore", "Local area" }, MenuTexts(app));
+
+            // Two windows asking at once for a development's theme both get it.
+            var themes = IoC.Resolve<IGetThemeService>();
+            var mill = new DevelopmentInfo { Id = 47, RegistrationKey = Key(47) };
+            Task<Theme>[] both = { themes.Get(mill), themes.Get(mill) };
+            Assert.True(TestApp.Run(() => both.All(task => task.IsCompleted)));
+            Assert.All(both, task => Assert.Equal(TaskStatus.RanToCompletion, task.Status));
+
+            // A comma-decimal locale reads the API's dot-decimal coordinates as they are.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            AppSettings.IsLoadingFromCache = true;
+            try
+            {
+                Task<LocalArea> area = new GetLocalAreaService(new FileUtility()).Get(new DevelopmentInfo { Id = 46 });
+                Assert.True(TestApp.Run(() => area.IsCompleted));
+                Assert.Equal((51.752, -1.2577), (area.Result.CenterLatitude, area.Result.CenterLongitude));
+                Assert.Equal((51.7541, -1.2603), (area.Result.PoiList[0].Location.x, area.Result.PoiList[0].Location.y));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]
-        [InlineData(false, "401")]
-        [InlineData(true, "refused")]
-        public void StartupFailureNamesTheProblemInTheStatus(bool deadApi, string problem)
+        [InlineData("wrong key", "Startup Information", "401")]
+        [InlineData("dead API", "Startup Information", "refused")]
+        [InlineData("no 3D site plan", "Site Plan 3D", "404")]
+        public void StartupFailureNamesTheProblemInTheStatus(string fault, string step, string problem)
         {
-            using var app = new TestApp(deadApi ? null : dir => Replace(dir, "REGISTRATION_KEY_PLACEHOLDER", "WRONG_KEY"));
-            if (deadApi)
-                app.StopServer();
-            Assert.True(TestApp.Run(() => Status(app).Contains("problem")), Status(app));
-            Assert.Contains("Startup Information", Status(app));
-            Assert.Contains(problem, Status(app));
-            TestApp.Frames(30);
-            Assert.Null(app.Wall);
+            var screen = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(screen));
+            try
+            {
+                using var app = new TestApp(fault switch
+                {
+                    "wrong key" => dir => Replace(dir, "REGISTRATION_KEY_PLACEHOLDER", "WRONG_KEY"),
+                    "no 3D site plan" => dir => File.Delete(Path.Combine(dir, "46", "siteplan-3d.json")),
+                    _ => null
+                });
+                if (fault == "dead API")
+                    app.StopServer();
+                Assert.True(TestApp.Run(() => Status(app).Contains("problem")), Status(app));
+                Assert.Contains(step, Status(app));
+                Assert.Contains(problem, Status(app));
+                TestApp.Frames(30);
+                Assert.Null(app.Wall);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception:", screen.ToString());
         }
 
         [Fact]
@@ -79,8 +123,7 @@ namespace BraviLor.Scripts.Tests
             try
             {
                 AppSettings.DevelopmentId = 100;
-                AppSettings.DevelopmentRegistrationKey = (string)JObject.Parse(File.ReadAllText(
-                    Path.Combine(TestApp.SampleData, "developments", "100", "development.json")))["registrationKey"];
+                AppSettings.DevelopmentRegistrationKey = Key(100);
                 using var app = new TestApp();
                 app.RunToWall();
                 AssertAssetsCached(app, 46);
@@ -145,6 +188,9 @@ namespace BraviLor.Scripts.Tests
                 .Select(Path.GetFileName).ToArray();
             Assert.All(assets, asset => Assert.Contains(asset, cached));
         }
+
+        private static string Key(int development) => (string)JObject.Parse(File.ReadAllText(
+            Path.Combine(TestApp.SampleData, "developments", development.ToString(), "development.json")))["registrationKey"];
 
         private static string[] MenuTexts(TestApp app) =>
             app.Wall.GetComponentsInChildren<Views.Navigation.List.FloatingListNavigationItem>(true)

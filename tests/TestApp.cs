@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -10,7 +11,7 @@ using BraviLor.Scripts.Core;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Start;
 using BraviLor.Scripts.Views;
-using Lean.Touch;
+using BraviLor.Scripts.Views.Navigation;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -72,10 +73,31 @@ namespace BraviLor.Scripts.Tests
             var corners = new Vector3[4];
             ((RectTransform)target.transform).GetWorldCorners(corners);
             Vector2 point = (corners[0] + corners[2]) / 2f;
+            MoveMenuAside(point);
             GameObject hit = EventSystem.current.PointerDown(point);
             EventSystem.current.PointerUp(point);
             Assert.True(hit != null && target.GetComponentsInChildren<Transform>(true).Contains(hit.transform),
                 $"{hit?.name} is over {target.name}");
+        }
+
+        // Windows open at random places: a menu lying over the point is dragged aside, as a user would.
+        private static void MoveMenuAside(Vector2 point)
+        {
+            var results = new List<RaycastResult>();
+            var drag = new PointerEventData(EventSystem.current) { position = point };
+            EventSystem.current.RaycastAll(drag, results);
+            for (Transform over = results.FirstOrDefault().gameObject?.transform; over != null; over = over.parent)
+            {
+                if (over.TryGetComponent(out FloatingNavigationBase menu))
+                {
+                    menu.OnBeginDrag(drag);
+                    drag.position += new Vector2(point.x < 960f ? 900f : -900f, 0f);
+                    menu.OnDrag(drag);
+                    menu.OnEndDrag(drag);
+                    Frames(5);
+                    return;
+                }
+            }
         }
 
         public static void Frames(int count)
@@ -106,10 +128,6 @@ namespace BraviLor.Scripts.Tests
             Object.DestroyImmediate(Scene.EventSystem.gameObject);
             Frames(2);
             StopServer();
-            // Lean Touch's static events outlive the scene: its subscribers go with it.
-            foreach (FieldInfo handlers in typeof(LeanTouch).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
-                         .Where(field => typeof(Delegate).IsAssignableFrom(field.FieldType)))
-                handlers.SetValue(null, null);
             AppSettings.DevelopmentId = 46;
             AppSettings.IsLoadingFromCache = false;
             AppSettings.IsDevelopmentLocked = false;

@@ -23,7 +23,7 @@ namespace BraviLor.Scripts.Models
             set
             {
                 _subNodes = value;
-                foreach (var node in _subNodes)
+                foreach (var node in _subNodes ?? new List<NavigationItem>())
                 {
                     node.Parent = this;
                 }

@@ -12,7 +12,7 @@ namespace BraviLor.Scripts.Services {
         public async Task<CreateCustomerApiResult> CreateCustomer(string email, string name, string surname,
             string developmentRegistrationKey) {
             var requestUri = AppSettings.ApiUrl + "v2/CreateCustomer";
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", developmentRegistrationKey);
             try {
                 var payload = new CustomerServicePayload {
@@ -21,9 +21,9 @@ namespace BraviLor.Scripts.Services {
                     eMail = email
                 };
                 var payloadAsString = JsonConvert.SerializeObject(payload);
-                var result = await httpClient.PostAsync(requestUri,
+                using var result = await httpClient.PostAsync(requestUri,
                     new StringContent(payloadAsString));
-                if (result.StatusCode == System.Net.HttpStatusCode.BadRequest) {
+                if (!result.IsSuccessStatusCode) {
                     return new CreateCustomerApiResult {
                         IsSuccessful = false,
                         Message = "",

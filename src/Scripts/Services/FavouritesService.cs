@@ -27,7 +27,7 @@ namespace BraviLor.Scripts.Services {
 			apiResult.Favourites = new System.Collections.Generic.List<int>();
 
 			var requestUri = AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + email;
-			var httpClient = new HttpClient();
+			using var httpClient = new HttpClient();
 			httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
 			try {
 				var result = await httpClient.GetStringAsync(requestUri);
@@ -60,12 +60,12 @@ namespace BraviLor.Scripts.Services {
 				Email = email,
 				PlotIds = plotIds.ToArray()
 			};
-			var httpClient = new HttpClient();
+			using var httpClient = new HttpClient();
 			httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
 
 			try {
 				var payload = JsonConvert.SerializeObject(favouriteCount);
-				var result = await httpClient.PostAsync(requestUri, new StringContent(payload, Encoding.UTF8, "application/json"));
+				using var result = await httpClient.PostAsync(requestUri, new StringContent(payload, Encoding.UTF8, "application/json"));
 				return result.StatusCode == System.Net.HttpStatusCode.OK;
 			}
 			catch (Exception) {
@@ -87,17 +87,17 @@ namespace BraviLor.Scripts.Services {
 				Email = email,
 				PlotIds = plotIds.ToArray()
 			};
-			var httpClient = new HttpClient();
+			using var httpClient = new HttpClient();
 			httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
 
 			try {
 				var payload = JsonConvert.SerializeObject(favouriteCount);
-				var request = new HttpRequestMessage {
+				using var request = new HttpRequestMessage {
 					Content = new StringContent(payload, Encoding.UTF8, "application/json"),
 					Method = HttpMethod.Delete,
 					RequestUri = new Uri(requestUri)
 				};
-				var result = await httpClient.SendAsync(request);
+				using var result = await httpClient.SendAsync(request);
 				return result.StatusCode == System.Net.HttpStatusCode.OK;
 			}
 			catch (Exception) {
@@ -116,17 +116,17 @@ namespace BraviLor.Scripts.Services {
             var favouriteCount = new ClearFavouritesPayload {
                 Email = email
             };
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
             
             try {
                 var payload = JsonConvert.SerializeObject(favouriteCount);
-                var request = new HttpRequestMessage {
+                using var request = new HttpRequestMessage {
 	                Content = new StringContent(payload, Encoding.UTF8, "application/json"),
 	                Method = HttpMethod.Delete,
 	                RequestUri = new Uri(requestUri)
                 };
-                var result = await httpClient.SendAsync(request);
+                using var result = await httpClient.SendAsync(request);
                 return result.StatusCode == System.Net.HttpStatusCode.OK;
             }
             catch (Exception) {

@@ -28,7 +28,7 @@ namespace BraviLor.Scripts.Services
                 return _developmentSettings[developmentId];
 
             var developmentSettings = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
-            _developmentSettings.Add(developmentId, developmentSettings);
+            _developmentSettings[developmentId] = developmentSettings;
             
             return developmentSettings;
         }
@@ -43,7 +43,7 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}api/v1/GetDevelopmentSettings/{developmentId}/{AppSettings.IgnoreLockState}";
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             DevelopmentSettings settings;
             try

@@ -29,7 +29,7 @@ namespace BraviLor.Scripts.Services
                 return _galleries[developmentId];
 
             var galleries = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
-            _galleries.Add(developmentId, galleries);
+            _galleries[developmentId] = galleries;
             return galleries;
         }
         
@@ -38,7 +38,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}api/v1/GetGalleries/{developmentId}/{AppSettings.IgnoreLockState}";
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             
             List<Gallery> galleries;

@@ -26,7 +26,7 @@ namespace BraviLor.Scripts.Services
                 return _gdprInfos[developmentId];
 
             var gdprInfo = AppSettings.IsLoadingFromCache ? await _fileUtility.LoadObjectFromLocal<GdprInfo>(developmentId + $"/{FileName}") : await GetFromWebApi(developmentInfo);
-            _gdprInfos.Add(developmentId, gdprInfo);
+            _gdprInfos[developmentId] = gdprInfo;
            
             return gdprInfo;
         }
@@ -36,7 +36,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}{"api/v1/GetGdprInformation"}/{developmentId}";
             
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             GdprInfo gdprInfo;
             try

@@ -26,7 +26,7 @@ namespace BraviLor.Scripts.Services
                 return _localAreas[developmentId];
             
             var localArea = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
-            _localAreas.Add(developmentId, localArea);
+            _localAreas[developmentId] = localArea;
             return localArea;
         }
         
@@ -40,7 +40,7 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}{"api/v1/GetLocalArea"}/{developmentId}/{AppSettings.IgnoreLockState}";
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try
             {

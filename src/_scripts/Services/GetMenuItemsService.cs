@@ -27,7 +27,7 @@ namespace BraviLor.Scripts.Services
                 return _menuItems[developmentId];
 
             var menuItems = AppSettings.IsLoadingFromCache ? await LoadFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
-            _menuItems.Add(developmentId, menuItems);
+            _menuItems[developmentId] = menuItems;
             return menuItems;
         }
 
@@ -42,7 +42,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var type = AppSettings.IsCustomerMode ? 4 : (AppSettings.IsTabletModeEnabled ? 2 : 1);
             var url = $"{AppSettings.ApiUrl}api/v1/GetMenuItems/{developmentId}/{type}/{AppSettings.IgnoreLockState}";
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
 
             try

@@ -31,7 +31,7 @@ namespace BraviLor.Scripts.Services
 
             var str = AppSettings.IsLoadingFromCache ? await _fileUtility.LoadTextFromFile(developmentId + $"/{FileName}") : await GetFromWebApi(developmentInfo);
             var plotListingSettings = Parse(str);
-             _plotListingSettings.Add(developmentId, plotListingSettings);
+             _plotListingSettings[developmentId] = plotListingSettings;
 
             return plotListingSettings;
         }
@@ -40,7 +40,7 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}{"api/v1/GetPlotListingSettings"}/{developmentId}";
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             string returnStr;
             try

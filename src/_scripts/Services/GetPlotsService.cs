@@ -30,7 +30,7 @@ namespace BraviLor.Scripts.Services
 
             var plots = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
             
-            _plots.Add(developmentId, plots);
+            _plots[developmentId] = plots;
             return plots;
         }
         
@@ -45,7 +45,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}api/v1/GetPlots/{developmentId}/{AppSettings.IgnoreLockState}";
             
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try
             {

@@ -27,7 +27,7 @@ namespace BraviLor.Scripts.Services
                 return _rootPlotContainers[developmentId];
 
             var rootPlotContainers = AppSettings.IsLoadingFromCache ? await LoadFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
-            _rootPlotContainers.Add(developmentId, rootPlotContainers);
+            _rootPlotContainers[developmentId] = rootPlotContainers;
 
             return rootPlotContainers;
         }
@@ -43,7 +43,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}api/v1/GetPlotsContainer/{developmentId}/{AppSettings.IgnoreLockState}";
             
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try
             {

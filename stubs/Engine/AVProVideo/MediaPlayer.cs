@@ -1,7 +1,8 @@
 // Stand-in for RenderHeads.Media.AVProVideo's MediaPlayer: a plain player, nothing decoded or drawn.
 // OpenMedia on an existing video file: on the next frame the video size is read from its track
 // header (MetadataExtractor), it becomes playable, plays if asked, and MetaDataReady, ReadyToPlay
-// and Started (when playing) are raised; a missing or unreadable file raises Error and never plays.
+// and Started (when playing) are raised; a missing or unreadable file raises Error, becomes the last
+// error (GetLastError) and never plays.
 using System;
 using System.IO;
 using System.Linq;
@@ -31,6 +32,7 @@ namespace RenderHeads.Media.AVProVideo
         void Pause();
         void SetVolume(float volume);
         float GetVolume();
+        ErrorCode GetLastError();
     }
 
     public interface IMediaInfo
@@ -86,6 +88,7 @@ namespace RenderHeads.Media.AVProVideo
             if (!TryReadVideoSize(path, out int width, out int height))
             {
                 Debug.LogWarning($"MediaPlayer: cannot open {path}");
+                _player.Fail();
                 _events.Invoke(this, MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed);
                 return;
             }
@@ -129,12 +132,16 @@ namespace RenderHeads.Media.AVProVideo
             private float _volume = 1f;
             private int _width;
             private int _height;
+            private ErrorCode _lastError;
 
             public void Reset()
             {
                 _canPlay = _playing = false;
                 _width = _height = 0;
+                _lastError = ErrorCode.None;
             }
+
+            public void Fail() => _lastError = ErrorCode.LoadFailed;
 
             public void Ready(int width, int height, bool play)
             {
@@ -151,6 +158,7 @@ namespace RenderHeads.Media.AVProVideo
             public void Pause() => _playing = false;
             public void SetVolume(float volume) => _volume = Mathf.Clamp01(volume);
             public float GetVolume() => _volume;
+            public ErrorCode GetLastError() => _lastError;
             public int GetVideoWidth() => _width;
             public int GetVideoHeight() => _height;
         }

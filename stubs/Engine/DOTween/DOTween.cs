@@ -1,7 +1,7 @@
 // Stand-in for DG.Tweening (DOTween): tweens advanced by the loop (EngineLoop.Tweens, Time.deltaTime)
 // with the easing curve their Ease names, the shortcuts the project calls (DOVirtual, DOFade, DOSizeDelta,
-// DOScale, DOKill) and the settings (SetEase, SetDelay, OnComplete). As in DOTween's safe mode, a tween
-// whose target is destroyed, or whose update throws, is killed instead of failing every frame.
+// DOScale, DOKill) and the settings (SetEase, SetTarget, SetDelay, OnComplete). As in DOTween's safe
+// mode, a tween whose target is destroyed, or whose update throws, is killed instead of failing every frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,7 +23,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        private readonly object _target;
+        private object _target;
         private readonly float _duration;
         private readonly Func<Action<float>> _start;
         private Action<float> _apply;
@@ -44,6 +44,7 @@ namespace DG.Tweening
         }
 
         internal bool IsActive { get; private set; }
+        internal object Target { set => _target = value; }
         internal bool HasTarget(object target) => target != null && ReferenceEquals(_target, target);
 
         public void Kill(bool complete = false)
@@ -131,12 +132,6 @@ namespace DG.Tweening
                 return Active.ToArray();
         }
 
-        public static void KillAll()
-        {
-            foreach (Tween tween in Snapshot())
-                tween.Kill();
-        }
-
         private static void Update()
         {
             foreach (Tween tween in Snapshot())
@@ -219,6 +214,12 @@ namespace DG.Tweening
         public static T SetEase<T>(this T tween, Ease ease) where T : Tween
         {
             tween.EaseType = ease;
+            return tween;
+        }
+
+        public static T SetTarget<T>(this T tween, object target) where T : Tween
+        {
+            tween.Target = target;
             return tween;
         }
 

@@ -33,7 +33,7 @@ namespace BraviLor.Scripts.Services
 
             List<Siteplan3D> sitePlans = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentInfo.Id) : await GetFromWebApi(developmentInfo);
 
-            _sitePlans3D.Add(developmentId, sitePlans);
+            _sitePlans3D[developmentId] = sitePlans;
             return sitePlans;
         }
 
@@ -42,7 +42,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}api/v1/GetThreeDSitePlan{"/"}{developmentId}/{AppSettings.IgnoreLockState}";
 
-            var client = new System.Net.Http.HttpClient();
+            using var client = new System.Net.Http.HttpClient();
 
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
 
@@ -60,7 +60,7 @@ namespace BraviLor.Scripts.Services
             }
             catch (Exception)
             {
-                return new List<Siteplan3D>();
+                throw;
             }
         }
 

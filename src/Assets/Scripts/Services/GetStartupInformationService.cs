@@ -36,7 +36,7 @@ namespace BraviLor.Scripts.Services
             var rootDevInfo = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentInfo.Id) : await GetFromWebApi(developmentInfo);
 
             rootDevInfo.Id = developmentInfo.Id;
-            _rootDevelopmentInfos.Add(developmentId, rootDevInfo);
+            _rootDevelopmentInfos[developmentId] = rootDevInfo;
             return rootDevInfo;
         }
 

@@ -32,7 +32,7 @@ namespace BraviLor.Scripts.Services
 
             Theme theme = AppSettings.IsLoadingFromCache ? await GetFromLocal(developmentId) : await GetFromWebApi(developmentInfo);
 
-            _themes.Add(developmentId, theme);
+            _themes[developmentId] = theme;
             return theme;
         }
 
@@ -47,7 +47,7 @@ namespace BraviLor.Scripts.Services
             var developmentId = developmentInfo.Id;
             var url = $"{AppSettings.ApiUrl}api/v1/GetStyle{"/"}{developmentId}/{AppSettings.IgnoreLockState}";
 
-            var client = new System.Net.Http.HttpClient();
+            using var client = new System.Net.Http.HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
 
             try

@@ -46,13 +46,13 @@ namespace BraviLor.Scripts.Services
                 DevelopmentId = developmentInfo.Id
             };
 
-            var client = new System.Net.Http.HttpClient();
+            using var client = new System.Net.Http.HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
 
             try
             {
-                var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(url, content);
+                using var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
+                using var response = await client.PostAsync(url, content);
 
                 return ((int)response.StatusCode) == 200;
 

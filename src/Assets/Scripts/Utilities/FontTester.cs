@@ -20,6 +20,11 @@ namespace BraviLor.Scripts.Utilities
             OnDropdownSelected(0);
         }
 
+        private void OnDisable()
+        {
+            dropdown.onValueChanged.RemoveListener(OnDropdownSelected);
+        }
+
         private void OnDropdownSelected(int selected)
         {
             foreach (var tmp in _texts)

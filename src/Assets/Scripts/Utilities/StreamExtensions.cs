@@ -13,13 +13,13 @@ namespace BraviLor.Scripts.Utilities {
 
 			while ((bytes = await source.ReadAsync(buffer, 0, buffer.Length, cancellationToken))
 			       != 0) {
-				if (cancellationToken.IsCancellationRequested) return;
+				cancellationToken.ThrowIfCancellationRequested();
 				
 				await destination.WriteAsync(buffer, 0, bytes, cancellationToken);
 				totalBytesRead += bytes;
 				progress.Report((float) totalBytesRead / bufferSize);
 				
-				if (cancellationToken.IsCancellationRequested) return;
+				cancellationToken.ThrowIfCancellationRequested();
 			}
 			
 		}

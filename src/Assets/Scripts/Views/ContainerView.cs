@@ -339,24 +339,28 @@ namespace BraviLor.Scripts.Views
         {
             await DOVirtual.Vector3(Size, destination, duration, value => Size = value)
                 .SetEase(easing)
+                .SetTarget(this)
                 .ToUniTask(TweenCancelBehaviour.Kill, cancellationToken);
         }
         public async UniTask AnimateToPosition(Vector2 destination, float duration, CancellationToken cancellationToken = default, Ease easing = Ease.InOutSine)
         {
             await DOVirtual.Vector3(Position, destination, duration, value => Position = value)
                 .SetEase(easing)
+                .SetTarget(this)
                 .ToUniTask(TweenCancelBehaviour.Kill, cancellationToken);
         }
         public async UniTask AnimateToAngle(float destination, float duration, CancellationToken cancellationToken = default, Ease easing = Ease.InOutSine)
         {
             await DOVirtual.Float(Angle, RectTransformUtilityExtension.ClosestDestinationDegrees(destination, Angle), duration, value => Angle = value)
                 .SetEase(easing)
+                .SetTarget(this)
                 .ToUniTask(TweenCancelBehaviour.Kill, cancellationToken);
         }
         public async UniTask AnimateToOpacity(float destination, float duration, CancellationToken cancellationToken = default, Ease easing = Ease.OutQuad)
         {
             await DOVirtual.Float(_canvasGroup.alpha, destination, duration, value => _canvasGroup.alpha = value)
                 .SetEase(easing)
+                .SetTarget(this)
                 .ToUniTask(TweenCancelBehaviour.Kill, cancellationToken);
         }
         private void OnCloseButton()
@@ -406,7 +410,7 @@ namespace BraviLor.Scripts.Views
             toolbar.ButtonReleased -= OnButtonRelease;
             _rotationCancellation.Cancel();
             _rotationCancellation.Dispose();
-            DOTween.KillAll();
+            this.DOKill();
         }
     }
 }

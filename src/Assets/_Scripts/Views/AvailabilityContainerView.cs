@@ -190,7 +190,7 @@ namespace BraviLor.Scripts.Views
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.PlotNumber:
-                    Plots = Plots.OrderBy(x => int.Parse(x.Number)).ToList();
+                    Plots = Plots.OrderBy(x => x.Number.Length).ThenBy(x => x.Number).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.NumberOfBeds:

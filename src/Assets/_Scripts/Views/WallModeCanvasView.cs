@@ -54,6 +54,12 @@ namespace BraviLor.Scripts.Views
             InstantiateMenu();
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            TouchManager.Dispose();
+        }
+
         public async Task LoadTheme()
         {
             ThemeAssets themeAssets = ViewModel.Theme.themeAssets;
@@ -66,8 +72,8 @@ namespace BraviLor.Scripts.Views
             {
                 backgroundVideoPlayer.gameObject.SetActive(true);
                 backgroundVideoPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, videoUrl);
-                while (backgroundVideoPlayer.Control.IsPlaying() is false ||
-                    backgroundVideoPlayer.Control.IsSeeking())
+                while ((backgroundVideoPlayer.Control.IsPlaying() is false ||
+                    backgroundVideoPlayer.Control.IsSeeking()) && backgroundVideoPlayer.Control.GetLastError() == ErrorCode.None)
                     await UniTask.Yield();
             }
             else if (!string.IsNullOrEmpty(imageUrl) && imageUrl.IsImage())
@@ -84,7 +90,7 @@ namespace BraviLor.Scripts.Views
                 idleVideoPlayer.gameObject.SetActive(true);
                 idleVideoPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, idleVideoUrl);
                 
-                while(idleVideoPlayer.Control.CanPlay() is false)
+                while(idleVideoPlayer.Control.CanPlay() is false && idleVideoPlayer.Control.GetLastError() == ErrorCode.None)
                     await UniTask.Yield();
                 
                 idleVideoPlayer.gameObject.SetActive(false);

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 
 namespace BraviLor.Scripts.Utilities.LeanTouchHelpers {
-    public class UITouchManager {
+    public class UITouchManager : IDisposable {
         private static readonly Comparison<RaycastResult> RaycastComparer = DefaultRaycastComparer;
         private readonly EventSystem _eventSystem;
 
@@ -17,7 +17,7 @@ namespace BraviLor.Scripts.Utilities.LeanTouchHelpers {
             LeanTouch.OnGesture += OnGesture;
         }
 
-        ~UITouchManager() {
+        public void Dispose() {
             LeanTouch.OnFingerDown -= OnFingerDown;
             LeanTouch.OnGesture -= OnGesture;
         }

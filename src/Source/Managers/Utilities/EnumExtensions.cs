@@ -9,7 +9,7 @@ namespace BraviLor.Scripts.Utilities
         public static string GetDescription(this Enum value)
         {
             var name = value.GetType().GetField(value.ToString());
-            var attributes = (DescriptionAttribute[])name.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            var attributes = (DescriptionAttribute[])name?.GetCustomAttributes(typeof(DescriptionAttribute), false);
             return attributes?.FirstOrDefault()?.Description ?? value.ToString();
         }
     }

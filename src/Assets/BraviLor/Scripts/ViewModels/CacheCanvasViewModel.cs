@@ -127,6 +127,11 @@ namespace BraviLor.Scripts.ViewModels
                 StatusMessage = "Start Calling Services";
 
                 var developmentStartupInfo = await GetDevelopmentStartupInfo();
+                if (developmentStartupInfo == null)
+                {
+                    return false;
+                }
+
                 _appViewModel.RootDevelopmentInfo = developmentStartupInfo;
 
                 if (developmentStartupInfo.Type == DevelopmentType.Development)
@@ -705,6 +710,8 @@ namespace BraviLor.Scripts.ViewModels
                     {
                         return false;
                     }
+
+                    attempt++;
                 }
                 catch (Exception exception)
                 {
@@ -714,7 +721,7 @@ namespace BraviLor.Scripts.ViewModels
                     _cancellationToken.Cancel();
 
                     // Wait between retries
-                    if (attempts - attempt > 0)
+                    if (attempts - attempt > 1)
                     {
                         await UniTask.NextFrame();
 
@@ -809,7 +816,7 @@ namespace BraviLor.Scripts.ViewModels
 
             StatusMessage = "Downloading Assets <alpha=#AA>" + $"{progress:P1}".MonospaceNumbers();
             StatusDescription = $"Downloaded {downloadedBytes.BytesToString().MonospaceNumbers()} of {totalBytes.BytesToString().MonospaceNumbers()}";
-            DownloadProgress = batchProgress;
+            DownloadProgress = progress;
         }
 
         public override void Destroy()

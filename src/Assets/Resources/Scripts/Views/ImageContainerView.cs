@@ -32,6 +32,7 @@ namespace BraviLor.Scripts.Views
 
         private async UniTask LoadImage(CachedAsset asset)
         {
+            _imageAsset = asset;
             Size = Vector2.zero;
             var texture = await FileUtility.LoadTexture(asset.CachedUrl, _cancellationTokenSource.Token);
             _texture = texture;

@@ -76,7 +76,7 @@ namespace BraviLor.Scripts.Views
             }
             
             // play the video if the new item is a video
-            var newVideo = pages[pageIndex] as PlotDetailVideo;
+            var newVideo = pageIndex < pages.Count ? pages[pageIndex] as PlotDetailVideo : null;
             if (newVideo != null)
                 newVideo.PlayVideo();
             

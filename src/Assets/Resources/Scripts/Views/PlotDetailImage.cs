@@ -70,6 +70,7 @@ namespace BraviLor.Scripts.Views
 
         private void OnDestroy()
         {
+            _cancellationTokenSource.Cancel();
             Destroy(_texture);
         }
     }

@@ -131,7 +131,7 @@ namespace BraviLor.Scripts.ViewModels
         public void Reset()
         {
             // Reset all containers back to in filter
-            foreach (PlotContainer container in _plotContainers)
+            foreach (PlotContainer container in _plotContainers ?? new List<PlotContainer>())
             {
                 container.IsInFilterBoundary = true;
             }
@@ -339,8 +339,12 @@ namespace BraviLor.Scripts.ViewModels
         
         private async UniTaskVoid LateUpdate()
         {
-            await UniTask.Delay(TimeSpan.FromSeconds(1), false, PlayerLoopTiming.Update, _cancellationTokenSource.Token);
-            OnFilterUpdateTick();
+            var token = _cancellationTokenSource.Token;
+            while (!token.IsCancellationRequested)
+            {
+                await UniTask.Delay(TimeSpan.FromSeconds(1), false, PlayerLoopTiming.Update, token);
+                OnFilterUpdateTick();
+            }
         }
     }
 }

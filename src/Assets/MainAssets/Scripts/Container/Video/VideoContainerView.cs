@@ -75,6 +75,7 @@ public class VideoContainerView : ContainerView
         OpenContainer(size, position).Forget();
         mediaPlayer.Control.SetVolume(0.1f);
         toolbar.SetVolume(mediaPlayer.Control.GetVolume());
+        toolbar.VolumeChanged -= OnVolumeChanged;
         toolbar.VolumeChanged += OnVolumeChanged;
     }
 

@@ -57,6 +57,11 @@ public class CircularFloatingNavigation : FloatingNavigationBase
         GetComponent<CircleCollider2D>().radius = outerRadius;
     }
 
+    void OnDestroy()
+    {
+        LeanTouch.OnFingerTap -= OnFingerTap;
+    }
+
     protected override void OnThemeChange(MenuTheme currentTheme)
     {
         Debug.Log("OnThemeChange");
@@ -210,7 +215,7 @@ public class CircularFloatingNavigation : FloatingNavigationBase
 
         foreach (Line line in _lines)
         {
-            DestroyImmediate(line);
+            DestroyImmediate(line.gameObject);
         }
 
         _lines.Clear();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using BraviLor.Scripts.Models.ApiModel;
 
 namespace BraviLor.Scripts.Models.LocalArea
@@ -10,8 +11,8 @@ namespace BraviLor.Scripts.Models.LocalArea
             return new LocalArea()
             {
                 Style = input.BingMapStyle,
-                CenterLatitude = double.Parse(input.Latitude),
-                CenterLongitude = double.Parse(input.Longitude),
+                CenterLatitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture),
+                CenterLongitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture),
                 ZoomLevel = input.ZoomLevel,
                 Categories = input.LocalAreaCategories.ConvertAll(LocalAreaCategoryConverter),
                 PoiList = input.POIs.ConvertAll(PoiConverter)
@@ -26,7 +27,7 @@ namespace BraviLor.Scripts.Models.LocalArea
             };
 
             var geoPosition = new BasicGeoposition()
-                { Latitude = double.Parse(input.Latitude), Longitude = double.Parse(input.Longitude) };
+                { Latitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture), Longitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture) };
 
             poi.Location = new PortablePoint(geoPosition.Latitude, geoPosition.Longitude);
 

@@ -71,7 +71,7 @@ namespace BraviLor.Scripts.Models.Property
         {
             if(container != null)
             {
-                if(container.SubPlotContainers == null)
+                if(container.SubPlotContainers == null && container.SubPlots == null)
                 {
                     yield break;
                 }

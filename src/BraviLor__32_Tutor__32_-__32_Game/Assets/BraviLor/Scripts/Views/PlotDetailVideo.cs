@@ -41,7 +41,7 @@ namespace BraviLor.Scripts.Views
         {
             _asset = asset;
             mediaPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, asset.CachedUrl, false);
-            while (!mediaPlayer.Control.CanPlay()) await UniTask.Yield();
+            while (!mediaPlayer.Control.CanPlay() && mediaPlayer.Control.GetLastError() == ErrorCode.None) await UniTask.Yield();
         }
 
         private void OnMediaEvents(MediaPlayer player, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)

@@ -100,7 +100,7 @@ namespace BraviLor.Scripts.Models.Property
                 {
                     if(root.Type == PlotContainerTypes.BlockFloor)
                     {
-                        return Parent.FloorNumber.ToString();
+                        return root.FloorNumber.ToString();
                     }
                 }
 
@@ -116,7 +116,7 @@ namespace BraviLor.Scripts.Models.Property
                 {
                     if(root.Type == PlotContainerTypes.BlockFloor)
                     {
-                        return Parent.Name;
+                        return root.Name;
                     }
                 }
 

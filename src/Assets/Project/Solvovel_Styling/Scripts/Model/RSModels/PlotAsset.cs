@@ -22,7 +22,8 @@ namespace BraviLor.Scripts.Models.Property
                 Name = Name,
                 Order = Order,
                 Asset = Asset,
-                Regions = new List<InteractiveRegion>(Regions)
+                IsInteractive = IsInteractive,
+                Regions = Regions == null ? null : new List<InteractiveRegion>(Regions)
             };
         }
     }

@@ -38,7 +38,7 @@ namespace BraviLor.Scripts.Models.Property
 
         private void SetIsMetricToDimensionListElements(bool value)
         {
-            foreach (Dimension dimension in Dimensions)
+            foreach (Dimension dimension in Dimensions ?? new List<Dimension>())
             {
                 dimension.IsMetric = value;
             }
