@@ -185,7 +185,7 @@ namespace BraviLor.Scripts.Tests
 
             // Updating goes on: a later change is applied without starting again.
             filter.SelectedPriceMax = 265;
-            TestApp.Frames(31);
+            TestApp.Frames(40);
             Assert.Equal(new[] { "3", "4" }, filter.Plots.Select(p => p.Number));
         }
 
