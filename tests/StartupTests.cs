@@ -24,20 +24,9 @@ namespace BraviLor.Scripts.Tests
         [Fact]
         public void StartupCachesEveryAssetAndOpensTheWall()
         {
-            var screen = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(screen));
             using var app = new TestApp();
-            try
-            {
-                app.RunToWall();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            string shown = Printed(() => app.RunToWall());
             AssertAssetsCached(app, 46);
-            string shown = screen.ToString();
             int[] steps = new[]
                 {
                     "Startup Information", "Development Settings", "Theme", "Menu Data", "Plots", "Root Plot Containers",
@@ -80,10 +69,7 @@ namespace BraviLor.Scripts.Tests
         [InlineData("no 3D site plan", "Site Plan 3D", "404")]
         public void StartupFailureNamesTheProblemInTheStatus(string fault, string step, string problem)
         {
-            var screen = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(screen));
-            try
+            string shown = Printed(() =>
             {
                 using var app = new TestApp(fault switch
                 {
@@ -98,12 +84,8 @@ namespace BraviLor.Scripts.Tests
                 Assert.Contains(problem, Status(app));
                 TestApp.Frames(30);
                 Assert.Null(app.Wall);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.DoesNotContain("Exception:", screen.ToString());
+            });
+            Assert.DoesNotContain("Exception:", shown);
         }
 
         [Fact]
@@ -187,6 +169,23 @@ namespace BraviLor.Scripts.Tests
             string[] assets = Directory.GetFiles(Path.Combine(app.DataFolder, "developments", development.ToString(), "assets"))
                 .Select(Path.GetFileName).ToArray();
             Assert.All(assets, asset => Assert.Contains(asset, cached));
+        }
+
+        // What the run prints to standard output: the texts that change on screen and the log.
+        private static string Printed(Action run)
+        {
+            var screen = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(screen));
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return screen.ToString();
         }
 
         private static string Key(int development) => (string)JObject.Parse(File.ReadAllText(

@@ -91,7 +91,7 @@ namespace BraviLor.Scripts.Tests
                 if (over.TryGetComponent(out FloatingNavigationBase menu))
                 {
                     menu.OnBeginDrag(drag);
-                    drag.position += new Vector2(point.x < 960f ? 900f : -900f, 0f);
+                    drag.position += new Vector2(point.x < Screen.width / 2f ? 900f : -900f, 0f);
                     menu.OnDrag(drag);
                     menu.OnEndDrag(drag);
                     Frames(5);
