@@ -41,7 +41,7 @@ namespace BraviLor.Scripts.Core
             IoC.RegisterSingleton<IGetThemeService, GetThemeService>();
             IoC.RegisterSingleton<IGetPlotsService, GetPlotsService>();
             IoC.RegisterSingleton<IGetLocalAreaService, GetLocalAreaService>();
-            IoC.RegisterSingleton<IGetRootPlotContainersService, GetRootPlotContainersServiceService>();
+            IoC.RegisterSingleton<IGetRootPlotContainersService, GetRootPlotContainersService>();
             IoC.RegisterSingleton<ISendEmailService, SendEmailService>();
             IoC.RegisterSingleton<IGetSitePlan3dService, GetSitePlan3dService>();
             IoC.RegisterSingleton<IGdprInfoService, GetGdprInfoService>();

@@ -9,13 +9,13 @@ using BraviLor.Scripts.Models.Property;
 
 namespace BraviLor.Scripts.Services
 {
-    public class GetRootPlotContainersServiceService : IGetRootPlotContainersService
+    public class GetRootPlotContainersService : IGetRootPlotContainersService
     {
         private readonly Dictionary<int, List<PlotContainer>> _rootPlotContainers = new Dictionary<int, List<PlotContainer>>();
         private readonly IFileUtility _fileUtility;
         private const string FileName = "ServiceCache/rootPlotContainer.txt";
 
-        public GetRootPlotContainersServiceService(IFileUtility fileUtility)
+        public GetRootPlotContainersService(IFileUtility fileUtility)
         {
             _fileUtility = fileUtility;
         }
