@@ -38,7 +38,7 @@ public class CircularFloatingNavigation : FloatingNavigationBase
     protected override Vector2 Size =>
         NavigationLevel switch
         {
-            NavigationLevel.One => new Vector2(innerRadius, innerRadius),
+            NavigationLevel.Closed => new Vector2(innerRadius, innerRadius),
             _ => new Vector2(outerRadius * 2, outerRadius * 2)
         };
 
@@ -104,26 +104,26 @@ public class CircularFloatingNavigation : FloatingNavigationBase
             _activeItems.Add(item);
         }
 
-        Interacteble = true;
+        Interactable = true;
     }
 
     protected override void OnNavigationMainButtonDown()
     {
-        if (Interacteble)
+        if (Interactable)
         {
             base.OnNavigationMainButtonDown();
         }
     }
 
-    void OnFingerTap(LeanFinger obj)
+    void OnFingerTap(LeanFinger finger)
     {
-        SelectPie(obj.ScreenPosition);
+        SelectPie(finger.ScreenPosition);
     }
 
     public override async UniTask ShowMenu()
     {
         base.ShowMenu().Forget();
-        Interacteble = false;
+        Interactable = false;
         for (int i = 0; i < _activeItems.Count; i++)
         {
             _activeItems[i].Show(transitionTime, transitionEase, CancellationTokenSource.Token).Forget();
@@ -134,13 +134,13 @@ public class CircularFloatingNavigation : FloatingNavigationBase
             }
         }
 
-        Interacteble = true;
+        Interactable = true;
     }
 
     public override async UniTask HideMenu()
     {
         base.HideMenu().Forget();
-        Interacteble = false;
+        Interactable = false;
         for (int i = _activeItems.Count - 1; i >= 0; i--)
         {
             CircularNavigationItem item = _activeItems[i];
@@ -154,12 +154,12 @@ public class CircularFloatingNavigation : FloatingNavigationBase
                 }
             }
         }
-        Interacteble = true;
+        Interactable = true;
     }
 
     public void SelectPie(Vector2 inputScreenPosition)
     {
-        if (!Interacteble)
+        if (!Interactable)
         {
             return;
         }

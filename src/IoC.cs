@@ -5,7 +5,7 @@ using System.Reflection;
 public static class IoC
 {
     private static readonly Dictionary<Type, (Type TClass, bool Singleton)> Registration;
-    private static readonly Dictionary<Type, (object Object, bool Singleton)> Rot;
+    private static readonly Dictionary<Type, (object Object, bool Singleton)> Instances;
 
     private static readonly object[] EmptyArguments = Array.Empty<object>();
 
@@ -14,7 +14,7 @@ public static class IoC
     static IoC()
     {
         Registration = new Dictionary<Type, (Type TClass, bool Singleton)>();
-        Rot = new Dictionary<Type, (object Object, bool Singleton)>();
+        Instances = new Dictionary<Type, (object Object, bool Singleton)>();
     }
 
     public static object Resolve(Type type)
@@ -26,9 +26,9 @@ public static class IoC
                 throw new Exception("Type not registered.type");
             }
 
-            if (Registration[type].Singleton && Rot.ContainsKey(type))
+            if (Registration[type].Singleton && Instances.ContainsKey(type))
             {
-                return Rot[type].Object;
+                return Instances[type].Object;
             }
 
             ConstructorInfo[] constructors = (Registration[type].TClass ?? type).GetConstructors();
@@ -41,7 +41,7 @@ public static class IoC
             ParameterInfo[] parameters = constructor.GetParameters();
             if (parameters.Length == 0)
             {
-                Rot[type] = (constructor.Invoke(EmptyArguments), Registration[type].Singleton);
+                Instances[type] = (constructor.Invoke(EmptyArguments), Registration[type].Singleton);
             }
             else
             {
@@ -51,10 +51,10 @@ public static class IoC
                     values[parameter.Position] = Resolve(parameter.ParameterType);
                 }
 
-                Rot[type] = (constructor.Invoke(values), Registration[type].Singleton);
+                Instances[type] = (constructor.Invoke(values), Registration[type].Singleton);
             }
 
-            return Rot[type].Object;
+            return Instances[type].Object;
         }
     }
 

@@ -144,7 +144,7 @@ namespace BraviLor.Scripts.Tests
         // The app's singletons live in IoC for the process: each test starts with new ones.
         private static void ResetApp()
         {
-            var instances = (IDictionary)typeof(IoC).GetField("Rot", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+            var instances = (IDictionary)typeof(IoC).GetField("Instances", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
             instances!.Clear();
         }
 

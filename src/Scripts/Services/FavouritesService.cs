@@ -56,7 +56,7 @@ namespace BraviLor.Scripts.Services {
 		/// <param name="registrationKey">Registration key of the development.</param>
 		public async Task<bool> AddPlotsToFavourites(string email, System.Collections.Generic.List<int> plotIds, string registrationKey) {
 			var requestUri = AppSettings.ApiUrl + "v2/AddPlotsCustomerFavourites";
-			var favouriteCount = new PlotFavouritesPayload {
+			var favouritesPayload = new PlotFavouritesPayload {
 				Email = email,
 				PlotIds = plotIds.ToArray()
 			};
@@ -64,7 +64,7 @@ namespace BraviLor.Scripts.Services {
 			httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
 
 			try {
-				var payload = JsonConvert.SerializeObject(favouriteCount);
+				var payload = JsonConvert.SerializeObject(favouritesPayload);
 				using var result = await httpClient.PostAsync(requestUri, new StringContent(payload, Encoding.UTF8, "application/json"));
 				return result.StatusCode == System.Net.HttpStatusCode.OK;
 			}
@@ -83,7 +83,7 @@ namespace BraviLor.Scripts.Services {
 		/// <returns>The result of the Api call.</returns>
 		public async Task<bool> RemovePlotsFromFavourites(string email, System.Collections.Generic.List<int> plotIds, string registrationKey) {
 			var requestUri = AppSettings.ApiUrl + "v2/ClearPlotsFromCustomerFavourites";
-			var favouriteCount = new PlotFavouritesPayload {
+			var favouritesPayload = new PlotFavouritesPayload {
 				Email = email,
 				PlotIds = plotIds.ToArray()
 			};
@@ -91,7 +91,7 @@ namespace BraviLor.Scripts.Services {
 			httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
 
 			try {
-				var payload = JsonConvert.SerializeObject(favouriteCount);
+				var payload = JsonConvert.SerializeObject(favouritesPayload);
 				using var request = new HttpRequestMessage {
 					Content = new StringContent(payload, Encoding.UTF8, "application/json"),
 					Method = HttpMethod.Delete,
@@ -113,14 +113,14 @@ namespace BraviLor.Scripts.Services {
 		/// <returns>The result of the API.</returns>
 		public async Task<bool> ClearFavourites(string email, string registrationKey) {
 			var requestUri = AppSettings.ApiUrl + "v2/ClearPlotsFromCustomerFavourites";
-            var favouriteCount = new ClearFavouritesPayload {
+            var favouritesPayload = new ClearFavouritesPayload {
                 Email = email
             };
             using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
             
             try {
-                var payload = JsonConvert.SerializeObject(favouriteCount);
+                var payload = JsonConvert.SerializeObject(favouritesPayload);
                 using var request = new HttpRequestMessage {
 	                Content = new StringContent(payload, Encoding.UTF8, "application/json"),
 	                Method = HttpMethod.Delete,

@@ -56,7 +56,7 @@ namespace BraviLor.Scripts.ViewModels
         private readonly string _localFolder;
 
         private bool _isCancelled;
-        private CancellationTokenSource _cancellationToken;
+        private CancellationTokenSource _cancellationTokenSource;
 
         private DevelopmentInfo _cacheInProgressDevelopment;
 
@@ -108,7 +108,7 @@ namespace BraviLor.Scripts.ViewModels
             _plotListingSettingsService = plotListingSettingsService;
             _developmentSettingsService = developmentSettingsService;
             _localFolder = Application.persistentDataPath;
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
         }
 
         public async UniTask<bool> Init()
@@ -119,7 +119,7 @@ namespace BraviLor.Scripts.ViewModels
 
                 AppSettings.IsLoadingFromCache = true;
 
-                await UniTask.Delay(TimeSpan.FromSeconds(1), false, PlayerLoopTiming.Update, _cancellationToken.Token);
+                await UniTask.Delay(TimeSpan.FromSeconds(1), false, PlayerLoopTiming.Update, _cancellationTokenSource.Token);
             }
 
             try
@@ -699,8 +699,8 @@ namespace BraviLor.Scripts.ViewModels
             {
                 try
                 {
-                    _cancellationToken = new CancellationTokenSource();
-                    var success = await DownloadAssets(downloadItems, _cancellationToken.Token);
+                    _cancellationTokenSource = new CancellationTokenSource();
+                    var success = await DownloadAssets(downloadItems, _cancellationTokenSource.Token);
                     return success;
                 }
                 catch (AuthenticationException)
@@ -718,7 +718,7 @@ namespace BraviLor.Scripts.ViewModels
                     Debug.Log($"Exception during download: {exception}");
 
                     // Cancel any pending downloads
-                    _cancellationToken.Cancel();
+                    _cancellationTokenSource.Cancel();
 
                     // Wait between retries
                     if (attempts - attempt > 1)
@@ -800,7 +800,7 @@ namespace BraviLor.Scripts.ViewModels
 
         private void OnDownloadProgress(List<List<DownloadItem>> batches, int index)
         {
-            if (_cancellationToken.IsCancellationRequested)
+            if (_cancellationTokenSource.IsCancellationRequested)
             {
                 return;
             }
@@ -821,7 +821,7 @@ namespace BraviLor.Scripts.ViewModels
 
         public override void Destroy()
         {
-            _cancellationToken.Cancel();
+            _cancellationTokenSource.Cancel();
             base.Destroy();
         }
     }

@@ -154,7 +154,7 @@ namespace BraviLor.Scripts.ViewModels
             
             CalculatePriceAndBedroomLimits();
             await FillStatusFiltersArray();
-            FillAllContainers();
+            SubscribeToStatusFilters();
         }
 
         public void CalculatePriceAndBedroomLimits()
@@ -242,7 +242,7 @@ namespace BraviLor.Scripts.ViewModels
             }
         }
 
-        private void FillAllContainers()
+        private void SubscribeToStatusFilters()
         {
             foreach (var statusFilter in StatusFilters)
             {

@@ -151,9 +151,9 @@ namespace BraviLor.Scripts.Views
             LoadPlots();
         }
         
-        private void OnSelected(PlotListingPropertyType obj)
+        private void OnSelected(PlotListingPropertyType propertyType)
         {
-            switch (obj)
+            switch (propertyType)
             {
                 case PlotListingPropertyType.None:
                     break;

@@ -153,8 +153,8 @@ namespace BraviLor.Scripts.Views
 
         protected override void OnSizeChange(Vector2 size)
         {
-            var newHeight = size.y / contentContainer.sizeDelta.y;
-            contentContainer.localScale = new Vector3(newHeight, newHeight, 1f);
+            var scaleFactor = size.y / contentContainer.sizeDelta.y;
+            contentContainer.localScale = new Vector3(scaleFactor, scaleFactor, 1f);
         }
 
         private void SetTexts()

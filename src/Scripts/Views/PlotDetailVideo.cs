@@ -51,8 +51,8 @@ namespace BraviLor.Scripts.Views
                 return;
             }
 
-            var vector2 = new Vector2(mediaPlayer.Info.GetVideoWidth(), mediaPlayer.Info.GetVideoHeight());
-            var aspectRatio = Mathf.Clamp(vector2.x / vector2.y, 0.001f, 1000);
+            var videoSize = new Vector2(mediaPlayer.Info.GetVideoWidth(), mediaPlayer.Info.GetVideoHeight());
+            var aspectRatio = Mathf.Clamp(videoSize.x / videoSize.y, 0.001f, 1000);
             aspectRatioFitter.aspectRatio = aspectRatio;
             bgAspectRatioFitter.aspectRatio = aspectRatio;
         }
@@ -60,8 +60,8 @@ namespace BraviLor.Scripts.Views
         public override void OnPointerClick(PointerEventData eventData)
         {
             var now = DateTime.Now;
-            var contains = (now - _timeAtLastClick).TotalSeconds < 0.5f;
-            if (contains)
+            var isDoubleClick = (now - _timeAtLastClick).TotalSeconds < 0.5f;
+            if (isDoubleClick)
             {
                 OnClick?.Invoke(_asset);
                 if (mediaPlayer.Control.IsPlaying())

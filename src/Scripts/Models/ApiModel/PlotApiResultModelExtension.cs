@@ -120,7 +120,7 @@ namespace BraviLor.Scripts.Models.ApiModel
                 {
                     Description = "Total",
                     HasDisclaimer = false,
-                    ImperalDimensions = plotType.ImperialArea + " sq.ft",
+                    ImperialDimensions = plotType.ImperialArea + " sq.ft",
                     MetricDimensions = plotType.MetricArea + " sq.m",
                     Order = 999,
                     IsTotal = true
@@ -139,7 +139,7 @@ namespace BraviLor.Scripts.Models.ApiModel
             {
                 Description = input.Name,
                 MetricDimensions = input.MetricDimensions,
-                ImperalDimensions = input.ImperialDimensions,
+                ImperialDimensions = input.ImperialDimensions,
                 Order = input.OrderValue,
                 HasDisclaimer = input.Disclaimer.GetValueOrDefault()
             };

@@ -5,13 +5,13 @@ namespace BraviLor.Scripts.Models.Property
         public string Description { get; set; }
 
         public string SelectedDimension =>
-            (IsMetric ? MetricDimensions : ImperalDimensions) + (HasDisclaimer ? " (*)" : "");
+            (IsMetric ? MetricDimensions : ImperialDimensions) + (HasDisclaimer ? " (*)" : "");
 
         public bool IsMetric { get; set; } = true;
 
         public string MetricDimensions { get; set; }
 
-        public string ImperalDimensions { get; set; }
+        public string ImperialDimensions { get; set; }
 
         public bool HasDisclaimer { get; set; }
 

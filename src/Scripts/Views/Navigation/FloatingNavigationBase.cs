@@ -21,7 +21,7 @@ namespace BraviLor.Scripts.Views.Navigation
         
         public event Action<NavigationItem> ItemOpened;
 
-        protected bool Interacteble
+        protected bool Interactable
         {
             get => _interactable;
             set => _interactable = value;
@@ -60,7 +60,7 @@ namespace BraviLor.Scripts.Views.Navigation
 
         protected virtual void Awake()
         {
-            Interacteble = true;
+            Interactable = true;
             _rectTransform = GetComponent<RectTransform>();
         }
 
@@ -128,7 +128,7 @@ namespace BraviLor.Scripts.Views.Navigation
 
         protected virtual void OnNavigationMainButtonDown()
         {
-            if(!Interacteble) return;
+            if(!Interactable) return;
             switch (NavigationLevel)
             {
                 case NavigationLevel.Closed:

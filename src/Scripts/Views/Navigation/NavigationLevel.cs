@@ -4,7 +4,6 @@ namespace BraviLor.Scripts.Views.Navigation
     {
         Closed,
         Root,
-        SubMenu,
-        One = Closed
+        SubMenu
     }
 }

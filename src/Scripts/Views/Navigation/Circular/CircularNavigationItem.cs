@@ -118,10 +118,10 @@ namespace BraviLor.Scripts.Views.Navigation.Circular
             Transform localTransform = transform;
             radius *= localTransform.lossyScale.magnitude;
 
-            float half = slice.AngRadiansStart * Mathf.Rad2Deg + slice.AngRadiansEnd * Mathf.Rad2Deg;
+            float angleSum = slice.AngRadiansStart * Mathf.Rad2Deg + slice.AngRadiansEnd * Mathf.Rad2Deg;
 
             Vector2 point = (Vector2)(
-                Quaternion.AngleAxis(localTransform.rotation.eulerAngles.z - half / 2, -Vector3.forward)
+                Quaternion.AngleAxis(localTransform.rotation.eulerAngles.z - angleSum / 2, -Vector3.forward)
                 * new Vector3(radius, 0));
 
             return point + (Vector2)_parent.transform.position;

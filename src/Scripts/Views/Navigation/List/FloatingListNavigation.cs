@@ -87,7 +87,7 @@ namespace BraviLor.Scripts.Views.Navigation.List
             base.ShowMenu();
             var midIndex = _navigationItemViews.Count / 2 - 1;
             var maxIndex = _navigationItemViews.Count - 1;
-            Interacteble = false;
+            Interactable = false;
             if (_navigationItemViews.Count % 2 == 0)
             {
                 for (var i = midIndex; i >= 0; i--)
@@ -108,18 +108,18 @@ namespace BraviLor.Scripts.Views.Navigation.List
                     await UniTask.Delay(System.TimeSpan.FromSeconds(properties.ItemProperties.animationDelay));
                 }
             }
-            Interacteble = true;
+            Interactable = true;
         }
 
         public override UniTask HideMenu()
         {
             base.HideMenu();
-            Interacteble = false;
+            Interactable = false;
             foreach (var itemView in _navigationItemViews)
             {
                 itemView.Hide();
             }
-            Interacteble = true;
+            Interactable = true;
             return UniTask.CompletedTask;
         }
 
