@@ -69,16 +69,12 @@ namespace BraviLor.Scripts.Services
 
         public async UniTask<string> Request(string requestUri) {
             var requestUriString = AppSettings.ApiUrl + requestUri;
-            var json = await _httpClient.GetStringAsync(requestUriString);
-
-            return json;
+            return await _httpClient.GetStringAsync(requestUriString);
         }
 
         public async UniTask<HttpResponseMessage> Post(string requestUri, StringContent content) {
             var requestUriString = AppSettings.ApiUrl + requestUri;
-            var response = await _httpClient.PostAsync(requestUriString, content);
-
-            return response;
+            return await _httpClient.PostAsync(requestUriString, content);
         }
 
         public async UniTask<string> GetStartupInformation(DevelopmentInfo rootDevelopmentInfo) {

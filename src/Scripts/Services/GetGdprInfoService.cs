@@ -62,13 +62,11 @@ namespace BraviLor.Scripts.Services
             if (json == null)
                 return new GdprInfo();
             
-            var info = new GdprInfo
+            return new GdprInfo
             {
                 GdprWarningText = json.Value<string>("gdprDescriptionText"),
                 GdprConsentText = json.Value<string>("gdprConsentText")
             };
-            
-            return info;
         }
     }
 }

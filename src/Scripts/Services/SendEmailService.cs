@@ -54,7 +54,7 @@ namespace BraviLor.Scripts.Services
                 using var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
                 using var response = await client.PostAsync(url, content);
 
-                return ((int)response.StatusCode) == 200;
+                return response.StatusCode == System.Net.HttpStatusCode.OK;
 
             }
             catch (Exception)

@@ -15,13 +15,13 @@ namespace BraviLor.Scripts.Utilities
             {
                 case 7:
                 {
-                    return (Color)new Color32(Convert.ToByte(code.Substring(1, 2), 16),
+                    return new Color32(Convert.ToByte(code.Substring(1, 2), 16),
                         Convert.ToByte(code.Substring(3, 2), 16),
                         Convert.ToByte(code.Substring(5, 2), 16), 255);
                 }
                 case 9:
                 {
-                    return (Color)new Color32(Convert.ToByte(code.Substring(1, 2), 16),
+                    return new Color32(Convert.ToByte(code.Substring(1, 2), 16),
                         Convert.ToByte(code.Substring(3, 2), 16),
                         Convert.ToByte(code.Substring(5, 2), 16),
                         Convert.ToByte(code.Substring(7, 2), 16));

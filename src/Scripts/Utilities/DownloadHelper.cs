@@ -14,8 +14,7 @@ namespace BraviLor.Scripts.Utilities
         public static async UniTask<HttpResponseMessage> DownloadFileToPath(HttpClient httpClient, string url, string path, IProgress<float> progress, CancellationToken cancellationToken)
         {
             await using var file = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
-            var response = await httpClient.DownloadAsync(url, file, progress, cancellationToken: cancellationToken);
-            return response;
+            return await httpClient.DownloadAsync(url, file, progress, cancellationToken: cancellationToken);
         }
 
         public static string GetDownloadPath(this CachedAsset asset, string path)

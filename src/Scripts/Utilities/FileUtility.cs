@@ -15,8 +15,7 @@ namespace BraviLor.Scripts.Utilities
         public async Task<T> LoadObjectFromLocal<T>(string fileName)
         {
             var text = await LoadTextFromFile(fileName);
-            var deserialized = JsonConvert.DeserializeObject<T>(text);
-            return deserialized;
+            return JsonConvert.DeserializeObject<T>(text);
         }
 
         public async Task<string> LoadTextFromFile(string fileName)
@@ -28,14 +27,12 @@ namespace BraviLor.Scripts.Utilities
                 return null;
             }
 
-            var text = await File.ReadAllTextAsync(path);
-            return text;
+            return await File.ReadAllTextAsync(path);
         }
         
         public async Task SerializeAndSaveToLocalFile(object value, String fileName)
         {
-            var serialized = JsonUtility.ToJson(value);
-            await SaveTextToLocalFile(serialized, fileName);
+            await SaveTextToLocalFile(JsonUtility.ToJson(value), fileName);
         }
 
         public async Task SaveTextToLocalFile(string text, string fileName)

@@ -61,9 +61,7 @@ namespace BraviLor.Scripts.Utilities
         
         public static string MonospaceNumbers(this string str, float monospaceSize = 20f) {
             string openTag = $"<mspace={monospaceSize}>";
-            string result = new Regex(@"\d+").Replace(str, match => openTag + match.Value + "</mspace>");
-
-            return result;
+            return new Regex(@"\d+").Replace(str, match => openTag + match.Value + "</mspace>");
         }
     }
 }

@@ -9,8 +9,7 @@ using BraviLor.Scripts.Models;
 namespace BraviLor.Scripts.Utilities {
 	public static class Utils {
 		public static bool CheckInternet() {
-			var br = Application.internetReachability == NetworkReachability.NotReachable;
-			return !br;
+			return Application.internetReachability != NetworkReachability.NotReachable;
 		}
 
 		public static T DeepClone<T>(T obj) {

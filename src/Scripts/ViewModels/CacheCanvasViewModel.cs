@@ -181,8 +181,7 @@ namespace BraviLor.Scripts.ViewModels
                 return false;
             }
 
-            var success2 = await CacheAssets();
-            if (!success2)
+            if (!await CacheAssets())
             {
                 StatusMessage = "Download failed.";
                 Debug.Log("CacheAssets failed!");
@@ -700,8 +699,7 @@ namespace BraviLor.Scripts.ViewModels
                 try
                 {
                     _cancellationTokenSource = new CancellationTokenSource();
-                    var success = await DownloadAssets(downloadItems, _cancellationTokenSource.Token);
-                    return success;
+                    return await DownloadAssets(downloadItems, _cancellationTokenSource.Token);
                 }
                 catch (AuthenticationException)
                 {

@@ -58,9 +58,9 @@ namespace BraviLor.Scripts.Views
 
         protected override void CreateBindings()
         {
-            Bindings.Add(new Binding($"{nameof(ViewModel.StatusMessage)}", this, $"{nameof(StatusMessage)}"));
-            Bindings.Add(new Binding($"{nameof(ViewModel.StatusDescription)}", this, $"{nameof(StatusDescription)}"));
-            Bindings.Add(new Binding($"{nameof(ViewModel.DownloadProgress)}", this, $"{nameof(Progress)}"));
+            Bindings.Add(new Binding(nameof(ViewModel.StatusMessage), this, nameof(StatusMessage)));
+            Bindings.Add(new Binding(nameof(ViewModel.StatusDescription), this, nameof(StatusDescription)));
+            Bindings.Add(new Binding(nameof(ViewModel.DownloadProgress), this, nameof(Progress)));
             base.CreateBindings();
         }
 

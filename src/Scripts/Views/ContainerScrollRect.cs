@@ -313,8 +313,8 @@ namespace BraviLor.Scripts.Views
         private void UpdateBounds()
         {
             m_ContentBounds = GetBounds();
-            var contentSize = (Vector3)m_ContentBounds.size;
-            var contentPos = (Vector3)m_ContentBounds.center;
+            var contentSize = m_ContentBounds.size;
+            var contentPos = m_ContentBounds.center;
             var pivot = content.pivot;
 
             AdjustBounds(ViewBounds, pivot, ref contentSize, ref contentPos);

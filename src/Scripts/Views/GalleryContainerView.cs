@@ -125,8 +125,7 @@ namespace BraviLor.Scripts.Views
                 {
                     break;
                 }
-                var thumbnailViewModel = _thumbnailViewModels[viewModelIndex];
-                thumbnailViewModels.Add(thumbnailViewModel);
+                thumbnailViewModels.Add(_thumbnailViewModels[viewModelIndex]);
             }
             page.OnThumbnailSelect ??= OnThumbnailSelected;
             page.SetData(thumbnailViewModels);

@@ -34,14 +34,13 @@ namespace BraviLor.Scripts.Views
         {
             _imageAsset = asset;
             Size = Vector2.zero;
-            var texture = await FileUtility.LoadTexture(asset.CachedUrl, _cancellationTokenSource.Token);
-            _texture = texture;
+            _texture = await FileUtility.LoadTexture(asset.CachedUrl, _cancellationTokenSource.Token);
             
             // Bail if this got killed before the texture was loaded 
             if (_cancellationTokenSource.IsCancellationRequested) return;
             
             rawImage.texture = _texture;
-            var aspectRatio = ((float) _texture.width / (float) _texture.height).Clamp(0.001f, 1000f);
+            var aspectRatio = ((float) _texture.width / _texture.height).Clamp(0.001f, 1000f);
             aspectRatioFitter.aspectRatio = aspectRatio;
             
             var newSize = new Vector2(_texture.width, _texture.height);

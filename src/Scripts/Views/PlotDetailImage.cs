@@ -35,8 +35,7 @@ namespace BraviLor.Scripts.Views
             get => imageRectTransform.pivot.x;
             set
             {
-                var newPivot = new Vector2(Mathf.Clamp01(value), imageRectTransform.pivot.y);
-                imageRectTransform.pivot = newPivot;
+                imageRectTransform.pivot = new Vector2(Mathf.Clamp01(value), imageRectTransform.pivot.y);
             }
         }
 
@@ -50,15 +49,14 @@ namespace BraviLor.Scripts.Views
             _asset = asset;
             var token = _cancellationTokenSource.Token;
             
-            var texture = await FileUtility.LoadTexture(asset.CachedUrl, token);
-            _texture = texture;
+            _texture = await FileUtility.LoadTexture(asset.CachedUrl, token);
             
             // Bail if this got killed before the texture was loaded 
             if (token.IsCancellationRequested) return;
             
             image.texture = _texture;
             bgImage.texture = _texture;
-            var aspectRatio = ((float) _texture.width / (float) _texture.height).Clamp(0.001f, 1000f);
+            var aspectRatio = ((float) _texture.width / _texture.height).Clamp(0.001f, 1000f);
             aspectRatioFitter.aspectRatio = aspectRatio;
             bgAspectRatioFitter.aspectRatio = aspectRatio;
         }
