@@ -2,6 +2,7 @@ using Cysharp.Threading.Tasks;
 using Peppermint.DataBinding;
 using RenderHeads.Media.AVProVideo;
 using BraviLor.Scripts.Utilities;
+using BraviLor.Scripts.ViewModels;
 using BraviLor.Scripts.Views;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
@@ -70,10 +71,10 @@ public class VideoContainerView : ContainerView
 
     void OnMetaDataReady()
     {
-        Vector2 size = VectorUtility.FitY(VideoResolution, 400f, 600f);
+        Vector2 size = VectorUtility.FitY(VideoResolution, ContainerViewModel.MinSize, ContainerViewModel.MaxSize);
         Vector2 position = VectorUtility.ClampPosition(Position, size, Vector2.zero, VectorUtility.ScreenSize);
         OpenContainer(size, position).Forget();
-        mediaPlayer.Control.SetVolume(0.1f);
+        mediaPlayer.Control.SetVolume(VideoContainerViewModel.DefaultVolume);
         toolbar.SetVolume(mediaPlayer.Control.GetVolume());
         toolbar.VolumeChanged -= OnVolumeChanged;
         toolbar.VolumeChanged += OnVolumeChanged;

@@ -53,7 +53,7 @@ namespace BraviLor.Scripts.Services
             {
                 Debug.Log($"Authenticating with the server: (Attempt {attempt + 1} of {attempts}.)");
 
-                var response = await Post("AssetsApi/authenticate", content);
+                var response = await Post(Constants.Routes.Authenticate, content);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -80,7 +80,7 @@ namespace BraviLor.Scripts.Services
         public async UniTask<string> GetStartupInformation(DevelopmentInfo rootDevelopmentInfo) {
             developmentInfo = rootDevelopmentInfo;
 
-            return await Request("api/v1/GetStartupInformation/" + rootDevelopmentInfo.Id);
+            return await Request(Constants.Routes.GetStartupInformation + "/" + rootDevelopmentInfo.Id);
         }
 
         public async UniTask<List<DownloadItem>> GetAssetSizes(List<DownloadItem> downloadItems, CancellationToken cancellationToken)
@@ -93,7 +93,7 @@ namespace BraviLor.Scripts.Services
             var downloadItemNames = JsonConvert.SerializeObject(downloadItems.Select(asset => asset.FileName).ToList());
             var content = new StringContent(downloadItemNames, Encoding.UTF8, "application/json");
 
-            var response = await Post($"AssetsApi/get-sizes/{developmentInfo.Id}", content);
+            var response = await Post($"{Constants.Routes.GetAssetSizes}/{developmentInfo.Id}", content);
 
             if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
@@ -134,7 +134,7 @@ namespace BraviLor.Scripts.Services
             }
 
             var fileName = Path.GetFileName(downloadItem.cachedAsset.DownloadUrl);
-            var requestUri = AppSettings.ApiUrl + "AssetsApi/" + fileName;
+            var requestUri = AppSettings.ApiUrl + Constants.Routes.Assets + "/" + fileName;
             
             if (string.IsNullOrWhiteSpace(fileName))
             {

@@ -11,7 +11,7 @@ namespace BraviLor.Scripts.Services {
     public class CustomersService : ICustomerService {
         public async Task<CreateCustomerApiResult> CreateCustomer(string email, string name, string surname,
             string developmentRegistrationKey) {
-            var requestUri = AppSettings.ApiUrl + "v2/CreateCustomer";
+            var requestUri = AppSettings.ApiUrl + Constants.Routes.CreateCustomer;
             using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", developmentRegistrationKey);
             try {

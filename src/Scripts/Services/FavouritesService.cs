@@ -26,7 +26,7 @@ namespace BraviLor.Scripts.Services {
 			var apiResult = new GetCustomerFavouritesApiResult();
 			apiResult.Favourites = new System.Collections.Generic.List<int>();
 
-			var requestUri = AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + email;
+			var requestUri = AppSettings.ApiUrl + Constants.Routes.GetCustomerFavourites + "/" + email;
 			using var httpClient = new HttpClient();
 			httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
 			try {
@@ -55,7 +55,7 @@ namespace BraviLor.Scripts.Services {
 		/// <param name="plotIds">PlotIds to add.</param>
 		/// <param name="registrationKey">Registration key of the development.</param>
 		public async Task<bool> AddPlotsToFavourites(string email, System.Collections.Generic.List<int> plotIds, string registrationKey) {
-			var requestUri = AppSettings.ApiUrl + "v2/AddPlotsCustomerFavourites";
+			var requestUri = AppSettings.ApiUrl + Constants.Routes.AddPlotsCustomerFavourites;
 			var favouritesPayload = new PlotFavouritesPayload {
 				Email = email,
 				PlotIds = plotIds.ToArray()
@@ -82,7 +82,7 @@ namespace BraviLor.Scripts.Services {
 		/// <param name="registrationKey">Registration key of the development.</param>
 		/// <returns>The result of the Api call.</returns>
 		public async Task<bool> RemovePlotsFromFavourites(string email, System.Collections.Generic.List<int> plotIds, string registrationKey) {
-			var requestUri = AppSettings.ApiUrl + "v2/ClearPlotsFromCustomerFavourites";
+			var requestUri = AppSettings.ApiUrl + Constants.Routes.ClearPlotsFromCustomerFavourites;
 			var favouritesPayload = new PlotFavouritesPayload {
 				Email = email,
 				PlotIds = plotIds.ToArray()
@@ -112,7 +112,7 @@ namespace BraviLor.Scripts.Services {
 		/// <param name="registrationKey">Registration key of the development.</param>
 		/// <returns>The result of the API.</returns>
 		public async Task<bool> ClearFavourites(string email, string registrationKey) {
-			var requestUri = AppSettings.ApiUrl + "v2/ClearPlotsFromCustomerFavourites";
+			var requestUri = AppSettings.ApiUrl + Constants.Routes.ClearPlotsFromCustomerFavourites;
             var favouritesPayload = new ClearFavouritesPayload {
                 Email = email
             };

@@ -42,7 +42,7 @@ namespace BraviLor.Scripts.Services
         private async Task<DevelopmentSettings> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}api/v1/GetDevelopmentSettings/{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetDevelopmentSettings}/{developmentId}/{AppSettings.IgnoreLockState}";
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             DevelopmentSettings settings;

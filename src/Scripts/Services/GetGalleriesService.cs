@@ -36,7 +36,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Gallery>> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}api/v1/GetGalleries/{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetGalleries}/{developmentId}/{AppSettings.IgnoreLockState}";
 
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

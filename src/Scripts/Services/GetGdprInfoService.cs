@@ -34,7 +34,7 @@ namespace BraviLor.Scripts.Services
         private async Task<GdprInfo> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}{"api/v1/GetGdprInformation"}/{developmentId}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetGdprInformation}/{developmentId}";
             
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

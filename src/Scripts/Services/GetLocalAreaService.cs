@@ -39,7 +39,7 @@ namespace BraviLor.Scripts.Services
         private async Task<LocalArea> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}{"api/v1/GetLocalArea"}/{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetLocalArea}/{developmentId}/{AppSettings.IgnoreLockState}";
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try

@@ -41,7 +41,7 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
             var type = AppSettings.IsCustomerMode ? 4 : (AppSettings.IsTabletModeEnabled ? 2 : 1);
-            var url = $"{AppSettings.ApiUrl}api/v1/GetMenuItems/{developmentId}/{type}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetMenuItems}/{developmentId}/{type}/{AppSettings.IgnoreLockState}";
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
 

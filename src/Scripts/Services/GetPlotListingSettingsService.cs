@@ -39,7 +39,7 @@ namespace BraviLor.Scripts.Services
         private async Task<string> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}{"api/v1/GetPlotListingSettings"}/{developmentId}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetPlotListingSettings}/{developmentId}";
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             string returnStr;

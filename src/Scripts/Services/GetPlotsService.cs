@@ -43,7 +43,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Plot>> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}api/v1/GetPlots/{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetPlots}/{developmentId}/{AppSettings.IgnoreLockState}";
             
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

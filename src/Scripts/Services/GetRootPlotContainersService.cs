@@ -41,7 +41,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<PlotContainer>> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}api/v1/GetPlotsContainer/{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetPlotsContainer}/{developmentId}/{AppSettings.IgnoreLockState}";
             
             using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

@@ -40,7 +40,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Siteplan3D>> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}api/v1/GetThreeDSitePlan{"/"}{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.Get3DSitePlan}/{developmentId}/{AppSettings.IgnoreLockState}";
 
             using var client = new System.Net.Http.HttpClient();
 

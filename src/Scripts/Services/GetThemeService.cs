@@ -45,7 +45,7 @@ namespace BraviLor.Scripts.Services
         private async Task<Theme> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var url = $"{AppSettings.ApiUrl}api/v1/GetStyle{"/"}{developmentId}/{AppSettings.IgnoreLockState}";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.GetStyle}/{developmentId}/{AppSettings.IgnoreLockState}";
 
             using var client = new System.Net.Http.HttpClient();
             client.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

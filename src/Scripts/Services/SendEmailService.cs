@@ -34,7 +34,7 @@ namespace BraviLor.Scripts.Services
 
         public async Task<bool> SendEmail(DevelopmentInfo developmentInfo, string recipient, string name, string surname, int[] ids, bool isSitePlan)
         {
-            var url = $"{AppSettings.ApiUrl}api/v1/SendEMail";
+            var url = $"{AppSettings.ApiUrl}{Constants.Routes.SendEMail}";
             var payload = new SendEmailPayload
             {
                 Name = name,

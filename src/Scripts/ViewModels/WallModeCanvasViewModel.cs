@@ -42,8 +42,8 @@ namespace BraviLor.Scripts.ViewModels
             }
             Theme = await _getThemeService.Get(_applicationViewModel.ActiveDevelopmentInfo);
             Galleries = await _getGalleriesService.Get(_applicationViewModel.ActiveDevelopmentInfo);
-            ThemeUtility.UpdateTextColour("ContainerHeaderText", Theme.WallModeTheme.Secondary);
-            ThemeUtility.UpdateTextColour("ContainerBodyText", Theme.WallModeTheme.Text);
+            ThemeUtility.UpdateTextColour(ThemeUtility.ContainerHeaderTextStyle, Theme.WallModeTheme.Secondary);
+            ThemeUtility.UpdateTextColour(ThemeUtility.ContainerBodyTextStyle, Theme.WallModeTheme.Text);
         }
     }
 }

@@ -171,7 +171,7 @@ namespace BraviLor.Scripts.Views
             PivotPoint = CenterPivot;
             await UniTask.WhenAll(
                 AnimateToOpacity(1f, 0.05f),
-                AnimateToSize(size, 0.1f, easing: Ease.OutQuad)
+                AnimateToSize(size, ContainerViewModel.ContainerOpenTransitionDuration, easing: Ease.OutQuad)
             );
             PivotPoint = Vector2.zero;
             Size = size;
@@ -181,7 +181,7 @@ namespace BraviLor.Scripts.Views
             PivotPoint = CenterPivot;
             await UniTask.WhenAll(
                 AnimateToOpacity(0f, 0.05f),
-                AnimateToSize(Vector2.zero, 0.2f, easing: Ease.OutQuad)
+                AnimateToSize(Vector2.zero, ContainerViewModel.ContainerCloseTransitionDuration, easing: Ease.OutQuad)
             );
             Destroy(gameObject);
         }
@@ -201,22 +201,22 @@ namespace BraviLor.Scripts.Views
                 IsFullscreen = true;
                 _sizeCached = Size;
                 _positionCached = Position;
-                _angleCached = RectTransformUtilityExtension.SnapAngle(Angle, 5f);
+                _angleCached = RectTransformUtilityExtension.SnapAngle(Angle, ContainerViewModel.SnapAngle);
                 AnimateToFullscreen().Forget();
             }
         }
         private async UniTaskVoid AnimateToFullscreen() =>
             await UniTask.WhenAll(
-                AnimateToSize(ScreenSize, 0.3f, easing: Ease.OutQuad),
-                AnimateToAngle(0f, 0.3f, easing: Ease.OutQuad),
-                AnimateToPosition(ScreenSize * 0.5f, 0.3f, easing: Ease.OutQuad)
+                AnimateToSize(ScreenSize, ContainerViewModel.ContainerFullscreenTransitionDuration, easing: Ease.OutQuad),
+                AnimateToAngle(0f, ContainerViewModel.ContainerFullscreenTransitionDuration, easing: Ease.OutQuad),
+                AnimateToPosition(ScreenSize * 0.5f, ContainerViewModel.ContainerFullscreenTransitionDuration, easing: Ease.OutQuad)
             );
         private async UniTaskVoid AnimateBackFromFullscreen()
         {
             await UniTask.WhenAll(
-                AnimateToSize(_sizeCached, 0.3f, easing: Ease.OutQuad),
-                AnimateToAngle(_angleCached, 0.3f, easing: Ease.OutQuad),
-                AnimateToPosition(_positionCached, 0.3f, easing: Ease.OutQuad)
+                AnimateToSize(_sizeCached, ContainerViewModel.ContainerFullscreenTransitionDuration, easing: Ease.OutQuad),
+                AnimateToAngle(_angleCached, ContainerViewModel.ContainerFullscreenTransitionDuration, easing: Ease.OutQuad),
+                AnimateToPosition(_positionCached, ContainerViewModel.ContainerFullscreenTransitionDuration, easing: Ease.OutQuad)
             );
             IsFullscreen = false;
             PivotPoint = Vector2.zero;
@@ -319,7 +319,7 @@ namespace BraviLor.Scripts.Views
             {
                 var lerp = Mathf.Lerp(_gestureScale, 0f, factor);
                 var totalScale = 1f + _gestureScale - lerp;
-                Size = (Size * totalScale).FitY(400f, 600f);
+                Size = (Size * totalScale).FitY(ContainerViewModel.MinSize, ContainerViewModel.MaxSize);
                 _gestureScale = lerp;
             }
             if (_gestureRotation != 0f)
@@ -377,7 +377,7 @@ namespace BraviLor.Scripts.Views
                     return;
                 }
                 PivotPoint = CenterPivot;
-                await AnimateToAngle(RectTransformUtilityExtension.SnapAngle(Angle, 5f), duration, cancellationToken, Ease.InOutCirc);
+                await AnimateToAngle(RectTransformUtilityExtension.SnapAngle(Angle, ContainerViewModel.SnapAngle), duration, cancellationToken, Ease.InOutCirc);
                 if (cancellationToken.IsCancellationRequested)
                 {
                     return;

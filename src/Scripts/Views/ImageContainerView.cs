@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using Peppermint.DataBinding;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Utilities;
+using BraviLor.Scripts.ViewModels;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -44,7 +45,7 @@ namespace BraviLor.Scripts.Views
             aspectRatioFitter.aspectRatio = aspectRatio;
             
             var newSize = new Vector2(_texture.width, _texture.height);
-            newSize = VectorUtility.FitY(newSize, 400f, 600f);
+            newSize = VectorUtility.FitY(newSize, ContainerViewModel.MinSize, ContainerViewModel.MaxSize);
 
             var centreScreen = VectorUtility.ScreenSize * 0.5f;
             
