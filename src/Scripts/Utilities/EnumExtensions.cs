@@ -8,8 +8,8 @@ namespace BraviLor.Scripts.Utilities
     {
         public static string GetDescription(this Enum value)
         {
-            var name = value.GetType().GetField(value.ToString());
-            var attributes = (DescriptionAttribute[])name?.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            var field = value.GetType().GetField(value.ToString());
+            var attributes = (DescriptionAttribute[])field?.GetCustomAttributes(typeof(DescriptionAttribute), false);
             return attributes?.FirstOrDefault()?.Description ?? value.ToString();
         }
     }

@@ -77,11 +77,11 @@ namespace BraviLor.Scripts.Views
 
         private void FadeOut()
         {
-            canvasGroup.DOFade(0, 0.5f).OnComplete((() =>
+            canvasGroup.DOFade(0, 0.5f).OnComplete(() =>
             {
                 // Destroy Canvases
                 Destroy(gameObject);
-            }));
+            });
         }
 
         protected override void OnDestroy()
