@@ -35,9 +35,11 @@ namespace BraviLor.Scripts.Tests
         {
             using TestApp app = Start();
             ContainerView below = Open(app, "Street view");
-            Open(app, "Flythrough");
+            ContainerView video = Open(app, "Flythrough");
             ContainerView top = Open(app, "Street view");
             below.Position = Vector2.zero;
+            // The video opens at a random place: it is moved off the corner that is touched.
+            video.Position = VectorUtility.ScreenSize - video.Size;
             Vector2 belowStart = below.Position, topStart = top.Position;
             LeanTouch.SetFinger(0, new Vector2(50f, 50f));
             TestApp.Frames(1);
